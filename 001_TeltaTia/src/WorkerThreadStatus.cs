@@ -1,0 +1,18 @@
+namespace TeltaTia
+{
+    /// <summary>
+    /// The life cycle of a WorkerThread, as WorkerThread.Status reports it.
+    /// </summary>
+    public enum WorkerThreadStatus
+    {
+        None,
+        Queued,
+        ManuallyStarted,
+        Running,
+        Stopping,
+        Stopped,
+        Cancelled,
+        Aborted,
+        Completed
+    }
+}

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using TeltaTia.Helpers;
+
+namespace TeltaTia
+{
+    /// <summary>
+    /// The admin tool's window: a side menu of pages and the content area that shows the chosen
+    /// page.
+    /// </summary>
+    public partial class MainForm : Form
+    {
+        public const string RegistryKeyPath = @"SOFTWARE\Enterprise Software Solutions\SQL Data Collection Service";
+
+        public static MainForm TheApp { get; private set; }
+
+        /// <summary>
+        /// TargetDir written by PackageInstaller, else the folder of the program.
+        /// </summary>
+        public static string BaseFolder
+        {
+            get
+            {
+                try
+                {
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryKeyPath))
+                    {
+                        string targetDir = key == null ? null : key.GetValue("TargetDir") as string;
+                        if (!string.IsNullOrEmpty(targetDir))
+                            return targetDir;
+                    }
+                }
+                catch
+                { }
+
+                return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            }
+        }
+
+        public static Version AppVersion
+        {
+            get { return Assembly.GetExecutingAssembly().GetName().Version; }
+        }
+
+        public UserSettings UserSettings { get; private set; }
+
+        private Dictionary<DataGridMenuItem, DataGridMenuItemIndex> menuIndexes = new Dictionary<DataGridMenuItem, DataGridMenuItemIndex>();
+
+        public MainForm()
+        {
+            TheApp = this;
+            UserSettings userSettings;
+            UserSettings.Read(out userSettings);
+            UserSettings = userSettings;
+
+            InitializeComponent();
+            this.Icon = SharedResourcesAdmin.ExService;
+        }
+
+        private DataGridMenuItem[] CreateMenuItems()
+        {
+            List<DataGridMenuItem> items = new List<DataGridMenuItem>();
+            return items.ToArray();
+        }
+
+        private void AddMenuItem(List<DataGridMenuItem> items, DataGridMenuItemIndex index, string text, Image image, Type userControlType)
+        {
+            DataGridMenuItem item = new DataGridMenuItem { Text = text, Image = image, UserControlType = userControlType };
+            menuIndexes[item] = index;
+            items.Add(item);
+        }
+
+        private void MainForm_Load(object sender, EventArgs e)
+        {
+            grdMenu.Items = CreateMenuItems();
+
+            DataGridMenuItem lastItem = null;
+            foreach (DataGridMenuItem item in grdMenu.Items)
+            {
+                if (menuIndexes[item] == UserSettings.LastMenuStep)
+                    lastItem = item;
+            }
+
+            if (lastItem != null)
+                grdMenu.SelectedItem = lastItem;
+            ShowMenuItem(grdMenu.SelectedItem);
+        }
+
+        public UserControlEx CurrentUserControl { get; private set; }
+
+        private void grdMenu_SelectionChanged(object sender, EventArgs e)
+        {
+            ShowMenuItem(grdMenu.SelectedItem);
+        }
+
+        private void ShowMenuItem(DataGridMenuItem item)
+        {
+            if (item == null || !item.Enabled || (CurrentUserControl != null && item.UserControl == CurrentUserControl))
+                return;
+
+            UserControlEx previous = CurrentUserControl;
+            if (previous != null)
+            {
+                CancelEventArgs e = new CancelEventArgs();
+                previous.OnUserControlClosing(e);
+                if (e.Cancel)
+                {
+                    foreach (DataGridMenuItem menuItem in grdMenu.Items)
+                    {
+                        if (menuItem.UserControl == previous)
+                            grdMenu.SelectedItem = menuItem;
+                    }
+                    return;
+                }
+
+                previous.RaiseControlDeactivatedEvent();
+            }
+
+            UserControlEx userControl = (UserControlEx)Activator.CreateInstance(item.UserControlType, this, null);
+            userControl.Dock = DockStyle.Fill;
+            item.UserControl = userControl;
+            CurrentUserControl = userControl;
+            pnlContent.Controls.Add(userControl);
+
+            if (previous != null)
+            {
+                pnlContent.Controls.Remove(previous);
+                foreach (DataGridMenuItem menuItem in grdMenu.Items)
+                {
+                    if (menuItem.UserControl == previous)
+                        menuItem.UserControl = null;
+                }
+                previous.Dispose();
+            }
+
+            UserSettings.LastMenuStep = menuIndexes[item];
+        }
+    }
+}

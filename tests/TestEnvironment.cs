@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
+
+namespace TeltaTia.Tests
+{
+    /// <summary>
+    /// Points Mono's registry at a folder of the test run and gives each test its own BaseFolder
+    /// (TargetDir), as PackageInstaller would write it.
+    /// </summary>
+    public static class TestEnvironment
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "sqldcs-tests-" + Guid.NewGuid().ToString("N"));
+
+        static TestEnvironment()
+        {
+            Directory.CreateDirectory(Root);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
+            Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
+        }
+
+        public static string ProgramPath
+        {
+            get { return typeof(MainForm).Assembly.Location; }
+        }
+
+        /// <summary>A new empty BaseFolder, written as TargetDir.</summary>
+        public static string NewBaseFolder()
+        {
+            string folder = Path.Combine(Root, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(MainForm.RegistryKeyPath))
+                key.SetValue("TargetDir", folder);
+            return folder;
+        }
+    }
+}
