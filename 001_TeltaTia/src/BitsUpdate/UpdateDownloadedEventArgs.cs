@@ -1,0 +1,8 @@
+using System;
+
+namespace TeltaTia.BitsUpdate
+{
+    public class UpdateDownloadedEventArgs : EventArgs
+    {
+    }
+}
