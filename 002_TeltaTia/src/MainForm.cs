@@ -58,6 +58,8 @@ namespace TeltaTia
             UserSettings userSettings;
             UserSettings.Read(out userSettings);
             UserSettings = userSettings;
+            StartLog();
+            LoadUpdateSettingsFromRegistry();
 
             InitializeComponent();
             this.Icon = SharedResourcesAdmin.ExService;
