@@ -63,6 +63,7 @@ namespace TeltaTia
 
             InitializeComponent();
             this.Icon = SharedResourcesAdmin.ExService;
+            progressForm = new ProgressForm();
         }
 
         private DataGridMenuItem[] CreateMenuItems()
