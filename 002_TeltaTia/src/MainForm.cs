@@ -53,14 +53,26 @@ namespace TeltaTia
         private Dictionary<DataGridMenuItem, DataGridMenuItemIndex> menuIndexes = new Dictionary<DataGridMenuItem, DataGridMenuItemIndex>();
 
         public MainForm()
+            : this(true)
+        {
+        }
+
+        /// <summary>
+        /// With showUI false the form loads its service items but shows nothing (PackageInstaller).
+        /// </summary>
+        public MainForm(bool showUI)
         {
             TheApp = this;
             UserSettings userSettings;
             UserSettings.Read(out userSettings);
             UserSettings = userSettings;
 
-            InitializeComponent();
-            this.Icon = SharedResourcesAdmin.ExService;
+            if (showUI)
+            {
+                InitializeComponent();
+                this.Icon = SharedResourcesAdmin.ExService;
+            }
+            LoadServiceItems(showUI);
         }
 
         private DataGridMenuItem[] CreateMenuItems()
