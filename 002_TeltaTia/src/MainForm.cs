@@ -53,6 +53,14 @@ namespace TeltaTia
         private Dictionary<DataGridMenuItem, DataGridMenuItemIndex> menuIndexes = new Dictionary<DataGridMenuItem, DataGridMenuItemIndex>();
 
         public MainForm()
+            : this(true)
+        {
+        }
+
+        /// <summary>
+        /// With showUI false the form loads its service items but shows nothing (PackageInstaller).
+        /// </summary>
+        public MainForm(bool showUI)
         {
             TheApp = this;
             UserSettings userSettings;
@@ -61,9 +69,13 @@ namespace TeltaTia
             StartLog();
             LoadUpdateSettingsFromRegistry();
 
-            InitializeComponent();
-            this.Icon = SharedResourcesAdmin.ExService;
-            progressForm = new ProgressForm();
+            if (showUI)
+            {
+                InitializeComponent();
+                this.Icon = SharedResourcesAdmin.ExService;
+                progressForm = new ProgressForm();
+            }
+            LoadServiceItems(showUI);
         }
 
         private DataGridMenuItem[] CreateMenuItems()
