@@ -115,6 +115,8 @@ namespace TeltaTia
                 }
             }
 
+            LoadLicenses((List<ServiceItem>)state);
+
             WaitCallback handler = QuickLoadPrerequisitesCompleted;
             if (handler != null)
                 handler(state);

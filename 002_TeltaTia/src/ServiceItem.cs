@@ -310,6 +310,34 @@ namespace TeltaTia
 
         #region License
 
+        private LicenseStatusEnum _LicenseStatus = LicenseStatusEnum.None;
+        public LicenseStatusEnum LicenseStatus
+        {
+            get { return _LicenseStatus; }
+            set { SetField(ref _LicenseStatus, value, "LicenseStatus", "LicenseStatusImage", "LicenseStatusText"); }
+        }
+
+        /// <summary>Green for a valid license, a warning for none, red for a refused one.</summary>
+        public Image LicenseStatusImage
+        {
+            get
+            {
+                if (LicenseStatus == LicenseStatusEnum.None)
+                    return SharedResourcesAdmin.WarningYellow16x16;
+                return Extensions.EnumExtensions.HasFlag(LicenseStatus, LicenseStatusEnum.Valid) ? SharedResourcesAdmin.SuccessGreen16x16 : SharedResourcesAdmin.ErrorRed;
+            }
+        }
+
+        public string LicenseStatusText
+        {
+            get
+            {
+                if (LicenseStatus == LicenseStatusEnum.None)
+                    return "No license";
+                return Extensions.EnumExtensions.HasFlag(LicenseStatus, LicenseStatusEnum.Valid) ? "Valid" : Forms.RequestLicenseDialog.GetLicenseStatusMessage(LicenseStatus);
+            }
+        }
+
         private string _LicenseText = string.Empty;
         public string LicenseText
         {

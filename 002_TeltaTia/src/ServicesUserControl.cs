@@ -10,7 +10,7 @@ using System.Threading;
 using System.Windows.Forms;
 using TeltaTia.ClusterManager;
 using TeltaTia.Forms;
-using FileTraceListener = Microsoft.Samples.Tools.Administration.FileTraceListener;
+using FileTraceListener = TeltaTia.FileTraceListener;
 
 namespace TeltaTia
 {
@@ -152,7 +152,7 @@ namespace TeltaTia
                 delegate(ServiceItem x)
                 {
                     return (ServiceItem == null)
-                               ? (x.LastEnabledRowIdx >= 5 || x.IsInstalled)
+                               ? ((int)x.LastEnabledRowIdx >= 5 || x.IsInstalled)
                                : ReferenceEquals(x, ServiceItem);
                 }));
             _dataSource.DataSource = new BindingObservableList<ServiceItem>(ServiceItems);
@@ -737,7 +737,7 @@ namespace TeltaTia
             {
                 foreach (ServiceItem item in allServiceItems)
                 {
-                    if (item.LastEnabledRowIdx >= 5 || item.IsInstalled)
+                    if ((int)item.LastEnabledRowIdx >= 5 || item.IsInstalled)
                     {
                         if (!dataSource.Contains(item))
                         {
