@@ -76,9 +76,7 @@ namespace TeltaTia.ClusterManager {
         
         /// <summary>
         ///   Looks up a localized string similar to Error in call method: {0}.
-        ///Error Code: {1}.
-        ///Return value: {2}.
-        ///Message: {3}.
+        ///Message: {1}.
         /// </summary>
         internal static string Error_MethodExecute {
             get {
