@@ -29,12 +29,11 @@ namespace TeltaTia
                     _serverOSSerialNumber = string.Empty;
                     try
                     {
-                        ManagementScope scope = new ManagementScope(@"\\.\root\CIMV2");
-                        using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, new ObjectQuery("SELECT * FROM Win32_OperatingSystem")))
-                        {
-                            foreach (ManagementObject os in searcher.Get())
-                                _serverOSSerialNumber = Convert.ToString(os["SerialNumber"]);
-                        }
+                        ManagementScope scope = new ManagementScope(@"\\.\root\CIMV2", new ConnectionOptions());
+                        scope.Connect();
+                        ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, new ObjectQuery("SELECT * FROM Win32_OperatingSystem"));
+                        foreach (ManagementObject os in searcher.Get())
+                            _serverOSSerialNumber = Convert.ToString(os["SerialNumber"]);
                     }
                     catch (Exception e)
                     {

@@ -81,6 +81,7 @@ namespace TeltaTia
         private DataGridMenuItem[] CreateMenuItems()
         {
             List<DataGridMenuItem> items = new List<DataGridMenuItem>();
+            AddMenuItem(items, DataGridMenuItemIndex.Services, "Services", SharedResourcesAdmin.SqlService32x32, typeof(ServicesUserControl));
             return items.ToArray();
         }
 
