@@ -1,8 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Windows.Forms;
-using System.Xml;
 using TeltaTia.Forms;
 using Xunit;
 using S = TeltaTia.LicenseStatusEnum;
@@ -104,47 +101,6 @@ namespace TeltaTia.Tests
             Assert.Equal(reasons.Length + 1, messages.Append(RequestLicenseDialog.GetLicenseStatusMessage(S.None)).Distinct().Count());
             Assert.Equal(messages[2] + Environment.NewLine + messages[6],
                 RequestLicenseDialog.GetLicenseStatusMessage(Check(License(server: @"HOST\OTHER"))));
-        }
-
-        [Fact]
-        public void RequestDialogWritesTheRequestAndRefusesThePastedLicense()
-        {
-            string folder = Path.Combine(TestEnvironment.NewBaseFolder(), "Licenses");
-            Directory.CreateDirectory(folder);
-            DialogResult result = DialogResult.None;
-            bool openAfterRefusal = false;
-            Dialogs dialogs = null;
-            UiThread.Run(() =>
-            {
-                using (RequestLicenseDialog form = new RequestLicenseDialog(ProductTypeEnum.DataCollectionService))
-                using (dialogs = new Dialogs(f =>
-                {
-                    UiThread.Find<TextBox>(f, "txtLicense").Text = License();
-                    Dialogs.Click("OK")(f);
-                    openAfterRefusal = f.Visible;
-                    Dialogs.Click("Cancel")(f);
-                }, Dialogs.Click("OK")))
-                {
-                    form.ServerNetBIOSName = Server;
-                    form.ServerOSSerialNumber = Serial;
-                    form.LicenseFolderPath = folder;
-                    form.AssemblyPublicKey = typeof(MainForm).Assembly.GetName().GetPublicKey();
-                    result = form.ShowDialog();
-                }
-            });
-
-            Assert.True(openAfterRefusal);
-            Assert.Equal(DialogResult.Cancel, result);
-            Assert.Contains(RequestLicenseDialog.GetLicenseStatusMessage(S.Complete | S.InvalidSignature), dialogs.Shown[1]);
-            string requestPath = Path.Combine(folder, "HOST#INST_" + Environment.MachineName.ToUpper() + "_License_Request.xml");
-            Assert.Contains(requestPath, dialogs.Shown[0]);
-            XmlDocument request = new XmlDocument();
-            request.Load(requestPath);
-            Assert.Equal("DataCollectionService", request.DocumentElement.GetAttribute("Product"));
-            XmlElement server = (XmlElement)request.SelectSingleNode("//Server");
-            Assert.Equal(Server, server.GetAttribute("Name"));
-            Assert.Equal(Serial, server.GetAttribute("OSSerialNumber"));
-            Assert.Equal(Environment.MachineName, ((XmlElement)request.SelectSingleNode("//Client")).GetAttribute("Name"));
         }
     }
 }

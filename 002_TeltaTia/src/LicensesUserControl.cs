@@ -81,7 +81,7 @@ namespace TeltaTia
             // handler that is not attached is a no-op, so the second removal is harmless.
             MainForm.QuickLoadPrerequisitesCompleted += MainForm_QuickLoadPrerequisitesCompleted;
             // Fill in ServiceItems with the appropriate MainForm.ServiceItems.
-            ServiceItems.AddRange(MainForm.ServiceItems.FindAll(x => ServiceItem == null ? x.LastEnabledRowIdx >= DataGridMenuItemIndex.Prerequisites || x.IsInstalled : x == ServiceItem));
+            ServiceItems.AddRange(MainForm.ServiceItems.FindAll(x => ServiceItem == null ? x.LastEnabledRowIdx >= DataGridMenuItemIndex.GettingStarted || x.IsInstalled : x == ServiceItem));
             // Here we need this because when sorting (by clicking on column header) the original list doesn't get sorted.
             _dataSource.DataSource = new BindingObservableList<ServiceItem>(ServiceItems);
             _dataSource.ListChanged += _dataSource_ListChanged;
@@ -328,7 +328,7 @@ namespace TeltaTia
             // This is reached only after a successful apply. A valid or installed item moves the
             // enabled menu row up to Licenses.
             serviceItem.LastEnabledRowIdx = (EnumExtensions.HasFlag(serviceItem.LicenseStatus, LicenseStatusEnum.Valid) || serviceItem.IsInstalled) ?
-                DataGridMenuItemIndex.Licenses : DataGridMenuItemIndex.Prerequisites;
+                DataGridMenuItemIndex.Licenses : DataGridMenuItemIndex.GettingStarted;
             // The main menu is updated only when this control was opened for this particular item.
             if (serviceItem == ServiceItem)
             {
@@ -584,7 +584,7 @@ namespace TeltaTia
                 foreach (ServiceItem serviceItem in foreignServiceItems)
                 {
                     // This uses the same inclusion rule as the filter in Load.
-                    if (serviceItem.LastEnabledRowIdx >= DataGridMenuItemIndex.Prerequisites || serviceItem.IsInstalled)
+                    if (serviceItem.LastEnabledRowIdx >= DataGridMenuItemIndex.GettingStarted || serviceItem.IsInstalled)
                     {
                         if (!binding.Contains(serviceItem))
                             binding.Add(serviceItem);
@@ -617,12 +617,12 @@ namespace TeltaTia
         public static string WriteLicenseToTextFile(string licenseText, string serverName, string clientName)
         {
             FileTraceListener.WriteLineInfo("Writing the License into a text file.");
-            FileTraceListener.WriteLine(string.Format("serverName=[{0}], clientName=[{1}]", serverName, clientName));
+            FileTraceListener.WriteLineInfo(string.Format("serverName=[{0}], clientName=[{1}]", serverName, clientName));
             // Backslashes become '#' so a named instance stays one file name. For example,
             // "srv01\sql1" with client "pc7" gives "SRV01#SQL1_PC7_License.xml".
             string fileName1 = string.Format(LicenseFileNameTemplate, serverName.ToUpper(), clientName.ToUpper()).Replace("\\", "#");
             string licenseFilePath = Path.Combine(LicenseFolderPath, fileName1);
-            FileTraceListener.WriteLine(string.Format("licenseFilePath=[{0}]", licenseFilePath));
+            FileTraceListener.WriteLineInfo(string.Format("licenseFilePath=[{0}]", licenseFilePath));
             // Deleting first means that if the write then fails, no file remains at the path.
             if (File.Exists(licenseFilePath))
             {
@@ -637,8 +637,8 @@ namespace TeltaTia
         public static string WriteLicenseToCustomTextFile(string licenseText, string serverName, string clientName, string path)
         {
             FileTraceListener.WriteLineInfo("Writing the License into a text file.");
-            FileTraceListener.WriteLine(string.Format("serverName=[{0}], clientName=[{1}]", serverName, clientName));
-            FileTraceListener.WriteLine(string.Format("licenseFilePath=[{0}]", path));
+            FileTraceListener.WriteLineInfo(string.Format("serverName=[{0}], clientName=[{1}]", serverName, clientName));
+            FileTraceListener.WriteLineInfo(string.Format("licenseFilePath=[{0}]", path));
             if (File.Exists(path))
             {
                 File.Delete(path);
@@ -651,12 +651,12 @@ namespace TeltaTia
         public static void WriteLicenseToDatabase(string licenseText, string serverName, string clientName, int serverID, string connectionString)
         {
             FileTraceListener.WriteLineInfo("Writing the License into the database.");
-            FileTraceListener.WriteLine(string.Format("serverName=[{0}], clientName=[{1}], serverID=[{2}]", serverName, clientName, serverID));
+            FileTraceListener.WriteLineInfo(string.Format("serverName=[{0}], clientName=[{1}], serverID=[{2}]", serverName, clientName, serverID));
             // This path is only recorded as ConfigOwner. It uses the same formula as
             // WriteLicenseToTextFile, so change both together.
             string fileName1 = string.Format(LicenseFileNameTemplate, serverName.ToUpper(), clientName.ToUpper()).Replace("\\", "#");
             string licenseFilePath = Path.Combine(LicenseFolderPath, fileName1);
-            FileTraceListener.WriteLine(string.Format("licenseFilePath=[{0}]", licenseFilePath));
+            FileTraceListener.WriteLineInfo(string.Format("licenseFilePath=[{0}]", licenseFilePath));
             using (SqlConnection cn = new SqlConnection(connectionString))
             {
                 cn.Open();

@@ -61,6 +61,7 @@ namespace TeltaTia
         {
             foreach (ServiceItem serviceItem in new List<ServiceItem>(serviceItems))
             {
+                serviceItem.ServerOSSerialNumber = ServerOSSerialNumber;
                 if (string.IsNullOrEmpty(serviceItem.ConnectionString))
                     continue;
 

@@ -81,6 +81,7 @@ namespace TeltaTia
         private DataGridMenuItem[] CreateMenuItems()
         {
             List<DataGridMenuItem> items = new List<DataGridMenuItem>();
+            AddMenuItem(items, DataGridMenuItemIndex.Licenses, "Licenses", SharedResourcesAdmin.License32x32, typeof(LicensesUserControl));
             AddMenuItem(items, DataGridMenuItemIndex.Services, "Services", SharedResourcesAdmin.SqlService32x32, typeof(ServicesUserControl));
             return items.ToArray();
         }

@@ -25,12 +25,6 @@ namespace TeltaTia.Forms
     public class RequestLicenseDialog : Form
     {
         /// <summary>
-        /// The same template as LicensesUserControl.RequestLicenseFileNameTemplate: {0} is the
-        /// server name and {1} the client name.
-        /// </summary>
-        private static readonly string RequestFileNameTemplate = "{0}_{1}_License_Request.xml";
-
-        /// <summary>
         /// The revision of an update counts the days since this date.
         /// </summary>
         private static readonly DateTime RevisionBaseDate = new DateTime(2000, 1, 1);
@@ -54,7 +48,6 @@ namespace TeltaTia.Forms
         private Button btnCancel;
 
         public string ServerNetBIOSName { get; set; }
-        public string ServerOSSerialNumber { get; set; }
         public string LicenseFolderPath { get; set; }
         public byte[] AssemblyPublicKey { get; set; }
 
@@ -108,7 +101,7 @@ namespace TeltaTia.Forms
 
         private string WriteRequestFile()
         {
-            string fileName = string.Format(RequestFileNameTemplate, ServerNetBIOSName, Environment.MachineName.ToUpper()).Replace("\\", "#");
+            string fileName = string.Format(LicensesUserControl.RequestLicenseFileNameTemplate, ServerNetBIOSName, Environment.MachineName.ToUpper()).Replace("\\", "#");
             string requestFilePath = Path.Combine(LicenseFolderPath, fileName);
             using (XmlWriter writer = XmlWriter.Create(requestFilePath, new XmlWriterSettings { Indent = true }))
             {
@@ -116,7 +109,7 @@ namespace TeltaTia.Forms
                 writer.WriteAttributeString("Product", _productType.ToString());
                 writer.WriteStartElement("Server");
                 writer.WriteAttributeString("Name", ServerNetBIOSName);
-                writer.WriteAttributeString("OSSerialNumber", ServerOSSerialNumber ?? string.Empty);
+                writer.WriteAttributeString("OSSerialNumber", MainForm.ServerOSSerialNumber);
                 writer.WriteEndElement();
                 writer.WriteStartElement("Client");
                 writer.WriteAttributeString("Name", Environment.MachineName);
@@ -132,7 +125,7 @@ namespace TeltaTia.Forms
             // a pending update is left to the caller's own check.
             if (!string.IsNullOrEmpty(LicenseText))
             {
-                LicenseStatusEnum status = CheckLicense(_productType, LicenseText, ServerNetBIOSName, ServerOSSerialNumber, AssemblyPublicKey, 0);
+                LicenseStatusEnum status = CheckLicense(_productType, LicenseText, ServerNetBIOSName, MainForm.ServerOSSerialNumber, AssemblyPublicKey, 0);
                 if (!EnumExtensions.HasFlag(status, LicenseStatusEnum.Valid))
                 {
                     using (new CenterDialog(this))
