@@ -27,7 +27,7 @@ namespace TeltaTia.Tests
             }
             using (RegistryKey services = Registry.LocalMachine.CreateSubKey(ServicesKeyPath))
             {
-                foreach (string name in services.GetSubKeyNames().Where(x => x.StartsWith("SQLDataCollectionService")))
+                foreach (string name in services.GetSubKeyNames().Where(x => x.StartsWith("SQLDataCollectionService", StringComparison.OrdinalIgnoreCase)))
                     services.DeleteSubKeyTree(name);
             }
         }

@@ -66,6 +66,9 @@ namespace TeltaTia
             UserSettings userSettings;
             UserSettings.Read(out userSettings);
             UserSettings = userSettings;
+            // The menu's pages are opened for all services (no single ServiceItem), so they list
+            // every one.
+            UserSettings.ShowAllServices = true;
             StartLog();
             LoadUpdateSettingsFromRegistry();
 
