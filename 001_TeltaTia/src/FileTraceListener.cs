@@ -234,10 +234,10 @@ namespace TeltaTia
                     }
                 }
 
-                Match match = Regex.Match(message, @"password\s*=\s*[\w~!@#$%^&\*\(\)-_\+=\\\|;:'""<>/?]+");
+                Match match = Regex.Match(message, @"password\s*=\s*[\w~!@#$%^&\*\(\)-_\+=\\\|;:'""<>/?]+", RegexOptions.IgnoreCase);
                 if (match.Success)
                 {
-                    message = Regex.Replace(message, @"password\s*=\s*[\w~!@#$%^&\*\(\)-_\+=\\\|;:'""<>/?]+", "password = xxxxx");
+                    message = Regex.Replace(message, @"password\s*=\s*[\w~!@#$%^&\*\(\)-_\+=\\\|;:'""<>/?]+", "password = xxxxx", RegexOptions.IgnoreCase);
                 }
 
                 IndentLevel = 0;

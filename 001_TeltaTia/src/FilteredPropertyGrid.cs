@@ -156,7 +156,7 @@ namespace TeltaTia {
                     if (item is ToolStripSeparator) {
                         _PropertyPagesSeparator = (ToolStripSeparator)item;
                     }
-                    else if (item is ToolStripButton && ((ToolStripButton)item).Text.Equals("Property Pages", StringComparison.OrdinalIgnoreCase)) {
+                    else if (item is ToolStripButton && string.Equals(((ToolStripButton)item).Text, "Property Pages", StringComparison.OrdinalIgnoreCase)) {
                         _PropertyPagesButton = (ToolStripButton)item;
                         break;
                     }
@@ -290,6 +290,11 @@ namespace TeltaTia {
                 }
             }
             base.Refresh();
+            // Mono's grid puts the wrapped object in the wrapper's place once it reads a row; the
+            // wrapper is handed back so the rows shown are the filtered ones.
+            if (base.SelectedObject != null && base.SelectedObject != _WrapperSelectedObject) {
+                base.SelectedObject = _WrapperSelectedObject;
+            }
         }
 
         /// <summary>

@@ -292,7 +292,7 @@ namespace TeltaTia
                     Status = WorkerThreadStatus.Stopped;
                 }
                 // Or wait for some time until it stops...
-                else if (abortAfter > 0 && IsRunning(abortAfter * 1000) || IsRunning())
+                else if (abortAfter > 0 && !IsStopped(abortAfter * 1000) || IsRunning())
                 {
                     try
                     {
@@ -495,12 +495,12 @@ namespace TeltaTia
         }
 
         /// <summary>
-        /// Returns true only if the running event stays unset for the whole timeout; a timeout of
-        /// -1 waits indefinitely.
+        /// Waits up to the timeout for the run to end and tells whether it ended; a timeout of -1
+        /// waits indefinitely.
         /// </summary>
         public bool IsStopped(int millisecondsTimeout)
         {
-            return !IsRunning(millisecondsTimeout);
+            return SpinWait.SpinUntil(IsStopped, millisecondsTimeout);
         }
 
         public bool IsInAction()
@@ -587,9 +587,9 @@ namespace TeltaTia
                 Thread = System.Threading.Thread.CurrentThread;
                 ThreadId = AppDomain.GetCurrentThreadId();
 
-                // Renaming is done only when ThreadName is non-empty. Setting Name twice on the
-                // same thread throws, and that exception is outside the inner catch.
-                if (!string.IsNullOrEmpty(ThreadName))
+                // Only a thread with no name yet is renamed, as in TimerThread: pool threads are
+                // reused, and setting Name twice on the same thread throws.
+                if (string.IsNullOrEmpty(Thread.CurrentThread.Name) && !string.IsNullOrEmpty(ThreadName))
                     Thread.CurrentThread.Name = ThreadName;
 
                 RaiseStartedEvent();

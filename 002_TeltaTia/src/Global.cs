@@ -343,7 +343,7 @@ namespace TeltaTia
             // Without a comparer this falls back to List.Contains; with one, an element counts as
             // present when Compare returns 0 against the item, with the element passed as the
             // first argument.
-            return (comparer == null) ? Contains(item) : (Find(delegate(T x) { return comparer.Compare(x, item) == 0; })) != null;
+            return (comparer == null) ? Contains(item) : FindIndex(delegate(T x) { return comparer.Compare(x, item) == 0; }) >= 0;
         }
     }
     #endregion
