@@ -175,7 +175,7 @@ namespace TeltaTia.Tests
             Assert.Null(ServiceKey("SQLDataCollectionService"));
             Assert.Null(ServiceKey("SQLDataCollectionService$INST2"));
             Assert.False(Directory.Exists(otherFolder));
-            Assert.Equal(new[] { "LogFiles", "registry" }, Directory.GetDirectories(appFolder).Select(Path.GetFileName));
+            Assert.Equal(new[] { "registry" }, Directory.GetDirectories(appFolder).Select(Path.GetFileName));
             Assert.True(File.Exists(Path.Combine(appFolder, "SQLDataCollectionServiceAdmin.exe")));
         }
     }

@@ -51,6 +51,7 @@ namespace TeltaTia
         {
             FileTraceListener.TraceLevel = TraceLevel.Info;
             fileTraceListener = new FileTraceListener(LogFolder);
+            this.Disposed += delegate { fileTraceListener.Dispose(); };
         }
 
         private void LoadUpdateSettingsFromRegistry()

@@ -69,11 +69,11 @@ namespace TeltaTia
             // The menu's pages are opened for all services (no single ServiceItem), so they list
             // every one.
             UserSettings.ShowAllServices = true;
-            StartLog();
             LoadUpdateSettingsFromRegistry();
 
             if (showUI)
             {
+                StartLog();
                 InitializeComponent();
                 this.Icon = SharedResourcesAdmin.ExService;
                 progressForm = new ProgressForm();
