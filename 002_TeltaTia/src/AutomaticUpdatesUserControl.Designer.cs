@@ -37,6 +37,7 @@ namespace TeltaTia
 			this.pictureBox4 = new System.Windows.Forms.PictureBox();
 			this.prbDownloadStatus = new System.Windows.Forms.ProgressBar();
 			this.btnCheckForUpdate = new System.Windows.Forms.Button();
+			this.btnOpenLogFile = new System.Windows.Forms.Button();
 			this.txtUpdateAvailability = new System.Windows.Forms.TextBox();
 			this.label11 = new System.Windows.Forms.Label();
 			this.groupBox1 = new System.Windows.Forms.GroupBox();
@@ -110,6 +111,7 @@ namespace TeltaTia
 			| System.Windows.Forms.AnchorStyles.Right)));
 			this.groupBox2.Controls.Add(this.pnlDownload);
 			this.groupBox2.Controls.Add(this.btnCheckForUpdate);
+			this.groupBox2.Controls.Add(this.btnOpenLogFile);
 			this.groupBox2.Controls.Add(this.txtUpdateAvailability);
 			this.groupBox2.Location = new System.Drawing.Point(14, 210);
 			this.groupBox2.Name = "groupBox2";
@@ -158,6 +160,16 @@ namespace TeltaTia
 			this.btnCheckForUpdate.Text = "Check For Update";
 			this.btnCheckForUpdate.UseVisualStyleBackColor = true;
 			this.btnCheckForUpdate.Click += new System.EventHandler(this.btnCheckForUpdate_Click);
+			// 
+			// btnOpenLogFile
+			// 
+			this.btnOpenLogFile.Location = new System.Drawing.Point(15, 48);
+			this.btnOpenLogFile.Name = "btnOpenLogFile";
+			this.btnOpenLogFile.Size = new System.Drawing.Size(120, 23);
+			this.btnOpenLogFile.TabIndex = 1;
+			this.btnOpenLogFile.Text = "Open Log File";
+			this.btnOpenLogFile.UseVisualStyleBackColor = true;
+			this.btnOpenLogFile.Click += new System.EventHandler(this.btnOpenLogFile_Click);
 			// 
 			// txtUpdateAvailability
 			// 
@@ -325,6 +337,7 @@ namespace TeltaTia
 		private System.Windows.Forms.ProgressBar prbDownloadStatus;
 		private System.Windows.Forms.TextBox txtUpdateAvailability;
 		private System.Windows.Forms.Button btnCheckForUpdate;
+		private System.Windows.Forms.Button btnOpenLogFile;
 		private System.Windows.Forms.PictureBox pictureBox2;
 		private System.Windows.Forms.GroupBox groupBox1;
 		private System.Windows.Forms.GroupBox groupBox2;

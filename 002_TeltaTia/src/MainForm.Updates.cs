@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.ServiceProcess;
 using Microsoft.Win32;
 using TeltaTia.BitsUpdate;
 
@@ -93,6 +95,55 @@ namespace TeltaTia
         public void OpenLogFile()
         {
             Process.Start("notepad", "\"" + fileTraceListener.LogFilePath + "\"");
+        }
+
+        /// <summary>
+        /// Updates every installed service from the kit in InstallFolder: stops it, copies the kit's
+        /// files over its own (its config stays) and starts it again when it was running.
+        /// </summary>
+        public void UpdateAllServices()
+        {
+            foreach (ServiceItem serviceItem in new List<ServiceItem>(ServiceItems))
+            {
+                if (!serviceItem.IsInstalled)
+                    continue;
+
+                try
+                {
+                    UpdateService(serviceItem);
+                }
+                catch (Exception e)
+                {
+                    FileTraceListener.WriteLineException("Updating the service '{0}' failed: {1}", serviceItem.ServiceName, e);
+                }
+            }
+        }
+
+        private void UpdateService(ServiceItem serviceItem)
+        {
+            using (ServiceController serviceController = new ServiceController(serviceItem.ServiceName, serviceItem.MachineName))
+            {
+                bool wasRunning = serviceController.Status == ServiceControllerStatus.Running;
+                if (serviceController.Status != ServiceControllerStatus.Stopped)
+                {
+                    serviceController.Stop();
+                    serviceController.WaitForStatus(ServiceControllerStatus.Stopped);
+                }
+
+                foreach (string file in Directory.GetFiles(InstallFolder))
+                {
+                    string fileName = Path.GetFileName(file);
+                    if (!string.Equals(fileName, ServiceConfigFileName, StringComparison.OrdinalIgnoreCase))
+                        File.Copy(file, Path.Combine(serviceItem.ServiceFolder, fileName), true);
+                }
+                FileTraceListener.WriteLineInfo("'{0}' service has been updated in '{1}'.", serviceItem.ServiceName, serviceItem.ServiceFolder);
+
+                if (wasRunning)
+                {
+                    serviceController.Start();
+                    serviceController.WaitForStatus(ServiceControllerStatus.Running);
+                }
+            }
         }
     }
 }

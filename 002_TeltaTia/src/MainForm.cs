@@ -82,6 +82,7 @@ namespace TeltaTia
         {
             List<DataGridMenuItem> items = new List<DataGridMenuItem>();
             AddMenuItem(items, DataGridMenuItemIndex.Services, "Services", SharedResourcesAdmin.SqlService32x32, typeof(ServicesUserControl));
+            AddMenuItem(items, DataGridMenuItemIndex.AutomaticUpdates, "Automatic Updates", SharedResourcesAdmin.DownloadArrow32x32, typeof(AutomaticUpdatesUserControl));
             return items.ToArray();
         }
 
