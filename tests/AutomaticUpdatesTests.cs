@@ -143,6 +143,13 @@ namespace TeltaTia.Tests
                     Assert.Equal("There are no new updates.", WaitForText(form, "There"));
                     Assert.Equal("Check For Update", button.Text);
 
+                    // Each check asks the server again: an older version is no update either.
+                    server.Version = "0.9";
+                    TextBox text = UiThread.Find<TextBox>(form, "txtUpdateAvailability");
+                    text.Text = string.Empty;
+                    button.PerformClick();
+                    Assert.Equal("There are no new updates.", WaitForText(form, "There"));
+
                     server.Version = NewerVersion;
                     button.PerformClick();
                     Assert.Equal("New update (version " + NewerVersion + ") is ready to download and install.", WaitForText(form, "New"));

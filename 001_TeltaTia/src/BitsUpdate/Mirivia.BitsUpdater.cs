@@ -106,8 +106,8 @@ namespace TeltaTia.BitsUpdate
                     return false;
                 }
 
-                _updateManifest = (XmlUpdateManifest)
-                    _manifestSerializer.Deserialize(new WebClient().OpenRead(_updateManifestUrl));
+                using (Stream stream = new WebClient().OpenRead(_updateManifestUrl))
+                    _updateManifest = (XmlUpdateManifest)_manifestSerializer.Deserialize(stream);
 
                 if (!_updateManifest.Url.StartsWith("http"))
                 {
@@ -403,7 +403,8 @@ namespace TeltaTia.BitsUpdate
         {
             try
             {
-                _updateManifest = (XmlUpdateManifest)_manifestSerializer.Deserialize(args.Result);
+                using (Stream stream = args.Result)
+                    _updateManifest = (XmlUpdateManifest)_manifestSerializer.Deserialize(stream);
 
                 if (!_updateManifest.Url.StartsWith("http"))
                 {
