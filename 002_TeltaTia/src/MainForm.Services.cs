@@ -114,6 +114,8 @@ namespace TeltaTia
                     FileTraceListener.WriteLineException("Reading the service '{0}' failed: {1}", serviceItem.ServiceName, e.Message);
                 }
             }
+            if (ClusterManager != null)
+                RefreshClusterInformation();
 
             LoadLicenses((List<ServiceItem>)state);
 

@@ -75,6 +75,7 @@ namespace TeltaTia
                 this.Icon = SharedResourcesAdmin.ExService;
                 progressForm = new ProgressForm();
             }
+            ConnectCluster();
             LoadServiceItems(showUI);
         }
 

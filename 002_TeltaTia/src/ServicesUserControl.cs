@@ -551,6 +551,7 @@ namespace TeltaTia
             // Tying Enabled to Visible also re-enables the panel that start, stop, restart and
             // pause disable before they run.
             pnlServiceStatusButtons.Enabled = pnlServiceStatusButtons.Visible;
+            lblClusterHostInfo.Visible = !pnlServiceStatusButtons.Visible;
 
             if (lblClusterHostInfo.Visible)
             {
@@ -733,7 +734,7 @@ namespace TeltaTia
             BindingObservableList<ServiceItem> dataSource = _dataSource.DataSource;
             // Adds and removes with the same filter as the initial load, so eligibility changes
             // reported by a reload appear without reopening the control.
-            if (MainForm.UserSettings.ShowAllServices)
+            if (ServiceItem == null || MainForm.UserSettings.ShowAllServices)
             {
                 foreach (ServiceItem item in allServiceItems)
                 {
@@ -755,8 +756,8 @@ namespace TeltaTia
             }
             else
             {
-                // When not showing all services, every other item is dropped; in single-service
-                // mode this leaves only the control's own item.
+                // In single-service mode, when not showing all services, every other item is
+                // dropped, leaving only the control's own item.
                 foreach (ServiceItem item in allServiceItems)
                 {
                     dataSource.Remove(item);

@@ -1,7 +1,9 @@
 // Stand-in for System.Management (WMI) on machines without it: the repository, an XML file named
 // by the environment variable WMI_REPOSITORY (see cluster.xml). It answers the queries
 // "SELECT * FROM <class> [WHERE <property> = '<value>']" and runs the failover-cluster methods on
-// the stored objects, writing the file back and raising the cluster events. No file: no namespace.
+// the stored objects, writing the file back and raising the cluster events; a Generic Service
+// resource on this machine's node drives its service through the Service Control Manager (the
+// stand-in System.ServiceProcess). No file: no namespace.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -187,12 +189,52 @@ namespace System.Management
             new ManagementBaseObject(o)["State"] = state;
             string groupPath = group ? path : Linked(ns, "MSCluster_ResourceGroupToResource", "PartComponent", path, "GroupComponent").FirstOrDefault();
             string node = Linked(ns, group ? "MSCluster_NodeToActiveGroup" : "MSCluster_NodeToActiveResource", "PartComponent", path, "GroupComponent").FirstOrDefault();
+            if (!group)
+                RunService(ns, o, node, online);
             events.Add(Event(group ? "MSCluster_EventGroupStateChange" : "MSCluster_EventResourceStateChange", o, group ? 3u : 4u,
                 group ? 0x1000u : 0x100u, state, NameOf(groupPath), NameOf(node)));
             if (group)
                 foreach (string resource in Linked(ns, "MSCluster_ResourceGroupToResource", "GroupComponent", path, "PartComponent"))
                     if (Find(ns, resource) != null)
                         SetState(ns, Find(ns, resource), online, events);
+        }
+
+        /// <summary>
+        /// A Generic Service resource active on this machine's node (its CSName) starts or stops the
+        /// service its ServiceName names, as the cluster does; a service that cannot start fails the
+        /// call. A service not registered on this machine is not modelled: the state alone changes.
+        /// </summary>
+        private static void RunService(XElement ns, XElement resource, string node, bool online)
+        {
+            XElement properties = Property(resource, "PrivateProperties");
+            XElement service = properties == null ? null : Property(properties, "ServiceName");
+            XElement os = ns.Document.Root.Elements("namespace").Elements("object").FirstOrDefault(o => Same((string)o.Attribute("class"), "Win32_OperatingSystem"));
+            if (Property(resource, "Type") == null || !Same(Property(resource, "Type").Value, "Generic Service") || service == null || service.Value.Length == 0 ||
+                os == null || Property(os, "CSName") == null || !Same(NameOf(node), Property(os, "CSName").Value))
+                return;
+            using (var controller = new ServiceProcess.ServiceController(service.Value, "."))
+            {
+                ServiceProcess.ServiceControllerStatus status;
+                try
+                {
+                    status = controller.Status;
+                }
+                catch (InvalidOperationException)
+                {
+                    return;
+                }
+                try
+                {
+                    if (online && status == ServiceProcess.ServiceControllerStatus.Stopped)
+                        controller.Start();
+                    else if (!online && status != ServiceProcess.ServiceControllerStatus.Stopped)
+                        controller.Stop();
+                }
+                catch (InvalidOperationException e)
+                {
+                    throw new ManagementException(e.Message);
+                }
+            }
         }
 
         private static ManagementBaseObject Event(string cls, XElement o, uint objectType, uint major, uint? state, string group, string node)
