@@ -78,6 +78,7 @@ namespace TeltaTia
                 this.Icon = SharedResourcesAdmin.ExService;
                 progressForm = new ProgressForm();
             }
+            ConnectCluster();
             LoadServiceItems(showUI);
         }
 
