@@ -324,7 +324,9 @@ namespace TeltaTia.Tests
             string config = Path.Combine(baseFolder, "SQLDataCollectionService$INST1", "SQLDataCollectionService.exe.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("8733", "9100"));
             File.WriteAllText(Path.Combine(MainForm.InstallFolder, "SQLDataCollectionService.exe"), "service 2");
-            string logFile = form.fileTraceListener.LogFilePath;
+            string logFile;
+            using (FileTraceListener existingLog = new FileTraceListener(MainForm.LogFolder))
+                logFile = existingLog.LogFilePath;
 
             using (Process waitFor = Process.Start(new ProcessStartInfo("sleep", "2") { UseShellExecute = false }))
             using (Process process = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" /ui:no /action:selfupdate /waitfor:{1} /logfile:{2}", TestEnvironment.ProgramPath, waitFor.Id, Path.GetFileName(logFile))) { UseShellExecute = false }))

@@ -77,7 +77,7 @@ namespace TeltaTia.Tests
                 form.Show();
                 shownPage = form.CurrentUserControl;
                 shownGrid = UiThread.Find<DataGridView>(shownPage, "grdServices");
-                Assert.True(UiThread.WaitFor(() => shownGrid.Rows.Count == 2 && form.ServiceItems.All(x => x.LicenseStatus != S.None)));
+                Assert.True(UiThread.WaitFor(() => shownGrid.Rows.Count == 2 && form.ServiceItems.All(x => x.LicenseStatus != S.None)), "DIAG folders=" + string.Join(",", form.ServiceItems.Select(x => x.ServiceFolder + "|" + x.IsInstalled)) + " base=" + MainForm.BaseFolder + " rows=" + shownGrid.Rows.Count + " page=" + shownPage.GetType().Name + " st=" + string.Join(",", form.ServiceItems.Select(x => x.LicenseStatus + "/" + x.ConnectionString + "/" + x.LastEnabledRowIdx)));
             });
             page = shownPage;
             grid = shownGrid;
@@ -92,8 +92,7 @@ namespace TeltaTia.Tests
 
         private static void DeleteServices()
         {
-            Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet\Services\SQLDataCollectionService", false);
-            Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet\Services\SQLDataCollectionService$INST1", false);
+            TestEnvironment.RemoveServices();
         }
 
         private void Reload(Action start)

@@ -59,6 +59,9 @@ namespace TeltaTia.Tests
                 process.Kill();
             process.WaitForExit(5000);
             process.Dispose();
+            // A later fixture may get the same port: no pooled connection to this server may
+            // outlive it.
+            System.Data.SqlClient.SqlConnection.ClearAllPools();
         }
     }
 }

@@ -24,6 +24,19 @@ namespace TeltaTia.Tests
             get { return typeof(MainForm).Assembly.Location; }
         }
 
+        /// <summary>Removes every data collection service that an earlier test registered.</summary>
+        public static void RemoveServices()
+        {
+            using (RegistryKey services = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services"))
+            {
+                foreach (string name in services.GetSubKeyNames())
+                {
+                    if (name.StartsWith("SQLDataCollectionService", StringComparison.OrdinalIgnoreCase))
+                        services.DeleteSubKeyTree(name);
+                }
+            }
+        }
+
         /// <summary>A new empty BaseFolder, written as TargetDir.</summary>
         public static string NewBaseFolder()
         {
