@@ -12,32 +12,7 @@ namespace TeltaTia.Tests
 {
     public class ServiceItemsTests
     {
-        private const string ServicesKeyPath = @"SYSTEM\CurrentControlSet\Services";
-        private static readonly string Machine = Environment.MachineName;
-
-        /// <summary>Makes the given SQL Server instances the machine's only ones, with no data collection service registered.</summary>
-        private static void SetInstances(params string[] instanceNames)
-        {
-            const string instancesKeyPath = @"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL";
-            Registry.LocalMachine.DeleteSubKeyTree(instancesKeyPath, false);
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(instancesKeyPath))
-            {
-                foreach (string instanceName in instanceNames)
-                    key.SetValue(instanceName, "MSSQL15." + instanceName);
-            }
-            using (RegistryKey services = Registry.LocalMachine.CreateSubKey(ServicesKeyPath))
-            {
-                foreach (string name in services.GetSubKeyNames().Where(x => x.StartsWith("SQLDataCollectionService")))
-                    services.DeleteSubKeyTree(name);
-            }
-        }
-
-        private static void CopyKit(string folder)
-        {
-            Directory.CreateDirectory(folder);
-            foreach (string file in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(TestEnvironment.ProgramPath), "Install")))
-                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
-        }
+                private static readonly string Machine = Environment.MachineName;
 
         private static MainForm NewMainForm()
         {
@@ -56,16 +31,11 @@ namespace TeltaTia.Tests
             form.QuickLoadPrerequisitesCompleted -= onLoaded;
         }
 
-        private static RegistryKey ServiceKey(string serviceName)
-        {
-            return Registry.LocalMachine.OpenSubKey(ServicesKeyPath + "\\" + serviceName);
-        }
-
         [Fact]
         public void ItemsAreBuiltFromTheInstancesAndEnableServicesOnceTheKitIsThere()
         {
             TestEnvironment.NewBaseFolder();
-            SetInstances("INST1", "MSSQLSERVER");
+            ServiceSetup.SetInstances("INST1", "MSSQLSERVER");
             MainForm form = NewMainForm();
 
             Assert.Equal(new[] { Machine, Machine + "\\INST1" }, form.ServiceItems.Select(x => x.SQLServerFullName));
@@ -73,7 +43,7 @@ namespace TeltaTia.Tests
             Assert.All(form.ServiceItems, x => Assert.Equal(DataGridMenuItemIndex.GettingStarted, x.LastEnabledRowIdx));
             Assert.All(form.ServiceItems, x => Assert.Equal("NoData", x.ServiceStatus));
 
-            CopyKit(MainForm.InstallFolder);
+            ServiceSetup.CopyKit(MainForm.InstallFolder);
             Load(form, () => form.QuickLoadPrerequisites(form.ServiceItems));
 
             Assert.All(form.ServiceItems, x => Assert.Equal(DataGridMenuItemIndex.Services, x.LastEnabledRowIdx));
@@ -85,8 +55,8 @@ namespace TeltaTia.Tests
         public void InstallRegistersTheServiceWithItsConfigAndUninstallRemovesIt()
         {
             string baseFolder = TestEnvironment.NewBaseFolder();
-            SetInstances("MSSQLSERVER", "INST1");
-            CopyKit(MainForm.InstallFolder);
+            ServiceSetup.SetInstances("MSSQLSERVER", "INST1");
+            ServiceSetup.CopyKit(MainForm.InstallFolder);
             MainForm form = NewMainForm();
             ServiceItem item = form.ServiceItems[1];
             string folder = Path.Combine(baseFolder, "Services", "INST1");
@@ -96,7 +66,7 @@ namespace TeltaTia.Tests
             Assert.True(File.Exists(Path.Combine(folder, "SQLDataCollectionService.exe")));
             string configFile = Path.Combine(folder, "SQLDataCollectionService.exe.config");
             Assert.Equal(File.ReadAllText(Path.Combine(MainForm.InstallFolder, "SQLDataCollectionService.exe.config.default")), File.ReadAllText(configFile));
-            using (RegistryKey key = ServiceKey("SQLDataCollectionService$INST1"))
+            using (RegistryKey key = ServiceSetup.ServiceKey("SQLDataCollectionService$INST1"))
             {
                 Assert.Equal("SQL Data Collection Service (INST1)", key.GetValue("DisplayName"));
                 Assert.Equal("\"" + Path.Combine(folder, "SQLDataCollectionService.exe") + "\"", key.GetValue("ImagePath"));
@@ -109,7 +79,7 @@ namespace TeltaTia.Tests
             Assert.Equal(new object[] { folder, "Automatic", "LocalSystem", "8733", "NoConnection", "Stopped" },
                          new object[] { item.ServiceFolder, item.ServiceStartupType, item.ServiceLogonAccount, item.ServicePort, item.ServiceStatus, item.ServiceStateText });
             Assert.False(form.ServiceItems[0].IsInstalled);
-            Assert.Null(ServiceKey("SQLDataCollectionService"));
+            Assert.Null(ServiceSetup.ServiceKey("SQLDataCollectionService"));
 
             // The installed service reads its own config and state; installing again keeps both.
             File.WriteAllText(configFile, File.ReadAllText(configFile).Replace("8733", "9100"));
@@ -121,7 +91,7 @@ namespace TeltaTia.Tests
 
             // Uninstalling stops the running service and removes it; its folder stays.
             form.UninstallService(item);
-            Assert.Null(ServiceKey("SQLDataCollectionService$INST1"));
+            Assert.Null(ServiceSetup.ServiceKey("SQLDataCollectionService$INST1"));
             Assert.Equal(new object[] { false, "NoData", folder }, new object[] { item.IsInstalled, item.ServiceStatus, item.ServiceFolder });
             Assert.True(Directory.Exists(folder));
             form.UninstallService(item);
@@ -140,7 +110,7 @@ namespace TeltaTia.Tests
             Directory.CreateDirectory(appFolder);
             foreach (string file in Directory.GetFiles(programFolder).Where(x => x.EndsWith(".dll") || x.Contains("SQLDataCollectionServiceAdmin.exe")))
                 File.Copy(file, Path.Combine(appFolder, Path.GetFileName(file)));
-            CopyKit(Path.Combine(appFolder, "Install"));
+            ServiceSetup.CopyKit(Path.Combine(appFolder, "Install"));
 
             // Mono's installutil, in a registry of its own.
             string registry = Path.Combine(appFolder, "registry");
@@ -163,7 +133,7 @@ namespace TeltaTia.Tests
             // Mono's installutil /u runs Install again, not Uninstall: the uninstall runs here.
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(MainForm.RegistryKeyPath))
                 key.SetValue("TargetDir", appFolder);
-            SetInstances("MSSQLSERVER", "INST2");
+            ServiceSetup.SetInstances("MSSQLSERVER", "INST2");
             MainForm form = NewMainForm();
             string otherFolder = Path.Combine(TestEnvironment.Root, "elsewhere-" + Guid.NewGuid().ToString("N"));
             form.InstallService(MainForm.InstallFolder, otherFolder, form.ServiceItems[0]);
@@ -172,8 +142,8 @@ namespace TeltaTia.Tests
 
             UiThread.Run(() => new PackageInstaller().Uninstall(new Hashtable()));
 
-            Assert.Null(ServiceKey("SQLDataCollectionService"));
-            Assert.Null(ServiceKey("SQLDataCollectionService$INST2"));
+            Assert.Null(ServiceSetup.ServiceKey("SQLDataCollectionService"));
+            Assert.Null(ServiceSetup.ServiceKey("SQLDataCollectionService$INST2"));
             Assert.False(Directory.Exists(otherFolder));
             Assert.Equal(new[] { "LogFiles", "registry" }, Directory.GetDirectories(appFolder).Select(Path.GetFileName));
             Assert.True(File.Exists(Path.Combine(appFolder, "SQLDataCollectionServiceAdmin.exe")));

@@ -156,7 +156,7 @@ namespace TeltaTia {
                     if (item is ToolStripSeparator) {
                         _PropertyPagesSeparator = (ToolStripSeparator)item;
                     }
-                    else if (item is ToolStripButton && ((ToolStripButton)item).Text.Equals("Property Pages", StringComparison.OrdinalIgnoreCase)) {
+                    else if (item is ToolStripButton && String.Equals(((ToolStripButton)item).Text, "Property Pages", StringComparison.OrdinalIgnoreCase)) {
                         _PropertyPagesButton = (ToolStripButton)item;
                         break;
                     }

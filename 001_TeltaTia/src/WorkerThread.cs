@@ -587,9 +587,9 @@ namespace TeltaTia
                 Thread = System.Threading.Thread.CurrentThread;
                 ThreadId = AppDomain.GetCurrentThreadId();
 
-                // Renaming is done only when ThreadName is non-empty. Setting Name twice on the
-                // same thread throws, and that exception is outside the inner catch.
-                if (!string.IsNullOrEmpty(ThreadName))
+                // Renaming is done only when ThreadName is non-empty and the pool thread has no
+                // name yet, since setting Name twice on the same thread throws.
+                if (string.IsNullOrEmpty(Thread.CurrentThread.Name) && !string.IsNullOrEmpty(ThreadName))
                     Thread.CurrentThread.Name = ThreadName;
 
                 RaiseStartedEvent();

@@ -27,7 +27,7 @@ namespace TeltaTia
             this.ClientSize = new Size(480, 520);
 
             propertyGrid = new FilteredPropertyGrid { Name = "propertyGrid", Dock = DockStyle.Fill };
-            Panel pnlButtons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
+            Panel pnlButtons = new Panel { Dock = DockStyle.Bottom, Height = 40, Width = this.ClientSize.Width };
             Button btnOK = new Button { Name = "btnOK", Text = "OK", DialogResult = DialogResult.OK, Anchor = AnchorStyles.Top | AnchorStyles.Right, Location = new Point(395, 8) };
             pnlButtons.Controls.Add(btnOK);
 

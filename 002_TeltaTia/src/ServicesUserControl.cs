@@ -143,8 +143,6 @@ namespace TeltaTia
             c0.DataPropertyName = "ServiceFolder";
             grdServices.Columns.Add(c0);
 
-            MainForm.QuickLoadPrerequisitesCompleted += MainForm_QuickLoadPrerequisitesCompleted;
-
             // With no single ServiceItem, the list shows installed services and those with
             // LastEnabledRowIdx of at least 5, the same test SynchronizeServiceItems applies. With
             // one, only that exact instance is shown.
@@ -158,6 +156,7 @@ namespace TeltaTia
             _dataSource.DataSource = new BindingObservableList<ServiceItem>(ServiceItems);
             _dataSource.ListChanged += _dataSource_ListChanged;
             grdServices.DataSource = _dataSource;
+            MainForm.QuickLoadPrerequisitesCompleted += MainForm_QuickLoadPrerequisitesCompleted;
             if (ServiceItem != null)
             {
                 // Keeps equal margins on both sides once the bulk button panel is hidden. With a
@@ -1058,6 +1057,8 @@ namespace TeltaTia
                     "Uninstall all services", MessageBoxButtons.YesNo, MessageBoxIcon.Question,
                     MessageBoxDefaultButton.Button1) != DialogResult.Yes)
                 {
+                    if (MainForm.CheckServicesTimerThread != null)
+                        MainForm.CheckServicesTimerThread.ResumeTimer();
                     return;
                 }
             }
@@ -1331,6 +1332,9 @@ namespace TeltaTia
                                     "Stop all services", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) !=
                     DialogResult.Yes)
                 {
+                    if (MainForm.CheckServicesTimerThread != null)
+                        MainForm.CheckServicesTimerThread.ResumeTimer();
+                    StopAllServicesCompleted = null;
                     return;
                 }
             }
