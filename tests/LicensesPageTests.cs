@@ -34,7 +34,7 @@ namespace TeltaTia.Tests
 
         public LicensesPageTests()
         {
-            TestEnvironment.NewBaseFolder();
+            string baseFolder = TestEnvironment.NewBaseFolder();
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL"))
             {
                 foreach (string name in key.GetValueNames())
@@ -52,7 +52,7 @@ namespace TeltaTia.Tests
             form = mainForm;
             form.CheckServicesTimerThread.SuspendTimer();
             form.UserSettings.ShowAllServices = true;
-            string folder = Path.Combine(MainForm.BaseFolder, "INST1");
+            string folder = Path.Combine(baseFolder, "INST1");
             form.InstallService(MainForm.InstallFolder, folder, form.ServiceItems[1]);
             string config = Path.Combine(folder, MainForm.ServiceConfigFileName);
             File.WriteAllText(config, File.ReadAllText(config).Replace("\"ServerID\" value=\"1\"", "\"ServerID\" value=\"2\""));
@@ -77,7 +77,7 @@ namespace TeltaTia.Tests
                 form.Show();
                 shownPage = form.CurrentUserControl;
                 shownGrid = UiThread.Find<DataGridView>(shownPage, "grdServices");
-                Assert.True(UiThread.WaitFor(() => shownGrid.Rows.Count == 2 && form.ServiceItems.All(x => x.LicenseStatus != S.None)), "DIAG folders=" + string.Join(",", form.ServiceItems.Select(x => x.ServiceFolder + "|" + x.IsInstalled)) + " base=" + MainForm.BaseFolder + " rows=" + shownGrid.Rows.Count + " page=" + shownPage.GetType().Name + " st=" + string.Join(",", form.ServiceItems.Select(x => x.LicenseStatus + "/" + x.ConnectionString + "/" + x.LastEnabledRowIdx)));
+                Assert.True(UiThread.WaitFor(() => shownGrid.Rows.Count == 2 && form.ServiceItems.All(x => x.LicenseStatus != S.None)));
             });
             page = shownPage;
             grid = shownGrid;
