@@ -65,6 +65,7 @@ namespace TeltaTia
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "SQL Data Collection Service Admin";
             this.Load += new System.EventHandler(this.MainForm_Load);
+            this.Shown += new System.EventHandler(this.MainForm_Shown);
             ((System.ComponentModel.ISupportInitialize)(this.grdMenu)).EndInit();
             this.ResumeLayout(false);
         }

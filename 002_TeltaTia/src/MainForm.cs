@@ -98,19 +98,26 @@ namespace TeltaTia
             items.Add(item);
         }
 
+        private DataGridMenuItemIndex lastMenuStep;
+
         private void MainForm_Load(object sender, EventArgs e)
         {
+            // Read before binding: binding selects the first row, which is saved as the last step.
+            lastMenuStep = UserSettings.LastMenuStep;
             grdMenu.Items = CreateMenuItems();
+        }
 
-            DataGridMenuItem lastItem = null;
+        /// <summary>
+        /// Shows the page shown last; selected once the form is shown, as the grid selects its
+        /// first row when it is first shown.
+        /// </summary>
+        private void MainForm_Shown(object sender, EventArgs e)
+        {
             foreach (DataGridMenuItem item in grdMenu.Items)
             {
-                if (menuIndexes[item] == UserSettings.LastMenuStep)
-                    lastItem = item;
+                if (menuIndexes[item] == lastMenuStep)
+                    grdMenu.SelectedItem = item;
             }
-
-            if (lastItem != null)
-                grdMenu.SelectedItem = lastItem;
             ShowMenuItem(grdMenu.SelectedItem);
         }
 
