@@ -300,10 +300,10 @@ namespace TeltaTia
             set { SetField(ref _ClusterOwner, value, "ClusterOwner", "IsRunningOnLocalMachine"); }
         }
 
-        /// <summary>True when the instance runs on this machine: its cluster owner if it has one, else its machine.</summary>
+        /// <summary>True when the instance runs on this machine: its cluster owner is this node, or without a cluster its machine is this one.</summary>
         public bool IsRunningOnLocalMachine
         {
-            get { return string.Equals(string.IsNullOrEmpty(ClusterOwner) ? MachineName : ClusterOwner, Environment.MachineName, StringComparison.OrdinalIgnoreCase); }
+            get { return string.IsNullOrEmpty(ClusterOwner) ? string.Equals(MachineName, Environment.MachineName, StringComparison.OrdinalIgnoreCase) : string.Equals(ClusterOwner, MainForm.TheApp.ClusterMachineName, StringComparison.OrdinalIgnoreCase); }
         }
 
         #endregion Cluster
