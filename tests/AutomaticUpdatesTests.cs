@@ -294,7 +294,7 @@ namespace TeltaTia.Tests
                     UiThread.Find<Button>(form, "btnOpenLogFile").PerformClick();
                     form.Dispose();
                 });
-                Assert.True(SpinWait.SpinUntil(() => File.Exists(stubLog), 15000));
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(stubLog) && File.ReadAllText(stubLog).EndsWith("\n"), 15000));
                 Assert.Equal("notepad " + logFile, File.ReadAllText(stubLog).Trim());
                 Assert.True(File.Exists(logFile));
             }

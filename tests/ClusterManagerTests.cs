@@ -12,11 +12,17 @@ namespace TeltaTia.Tests
     /// ClusterManager on a copy of the WMI stand-in's repository (stubs/System.Management/cluster.xml):
     /// a two-node cluster whose group "SQL Server (INST1)" holds the instance's SQL Server resource.
     /// </summary>
-    public class ClusterManagerTests
+    public class ClusterManagerTests : IDisposable
     {
         private const string Group = "SQL Server (INST1)";
         private const string SqlResource = "SQL Server (INST1)";
         private const string Resource = "SQL Data Collection Service (INST1)";
+
+        /// <summary>No later test finds this cluster.</summary>
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("WMI_REPOSITORY", null);
+        }
 
         /// <summary>A copy of the shipped repository, edited by replace, named by WMI_REPOSITORY.</summary>
         private static string UseRepository(string find = null, string replace = null)

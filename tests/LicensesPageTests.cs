@@ -50,6 +50,23 @@ namespace TeltaTia.Tests
             MainForm mainForm = null;
             UiThread.Run(() => mainForm = new MainForm(true));
             form = mainForm;
+            try
+            {
+                (page, grid) = Show(baseFolder);
+            }
+            catch
+            {
+                // xunit disposes no test class whose constructor failed.
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>Installs INST1 with ServerID 2, writes both licenses, then shows the page and gives it and its grid.</summary>
+        private (Control, DataGridView) Show(string baseFolder)
+        {
+            // The form reads its items at once on its timer: the setup begins once that has ended.
+            Assert.True(SpinWait.SpinUntil(() => form.CheckServicesTimerThread.LastEndTime != DateTime.MinValue, 15000));
             form.CheckServicesTimerThread.SuspendTimer();
             form.UserSettings.ShowAllServices = true;
             string folder = Path.Combine(baseFolder, "INST1");
@@ -79,8 +96,7 @@ namespace TeltaTia.Tests
                 shownGrid = UiThread.Find<DataGridView>(shownPage, "grdServices");
                 Assert.True(UiThread.WaitFor(() => shownGrid.Rows.Count == 2 && form.ServiceItems.All(x => x.LicenseStatus != S.None)));
             });
-            page = shownPage;
-            grid = shownGrid;
+            return (shownPage, shownGrid);
         }
 
         public void Dispose()

@@ -58,6 +58,7 @@ namespace TeltaTia
 
         private void LoadUpdateSettingsFromRegistry()
         {
+            lock (registryLock)
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryKeyPath))
             {
                 UpdateUrl = key == null ? string.Empty : Convert.ToString(key.GetValue("UpdateUrl", string.Empty));

@@ -21,6 +21,12 @@ namespace TeltaTia
         public static MainForm TheApp { get; private set; }
 
         /// <summary>
+        /// Held while RegistryKeyPath is read: Mono's registry loses a key's values for a thread
+        /// when another thread closes the same key meanwhile.
+        /// </summary>
+        private static readonly object registryLock = new object();
+
+        /// <summary>
         /// TargetDir written by PackageInstaller, else the folder of the program.
         /// </summary>
         public static string BaseFolder
@@ -29,6 +35,7 @@ namespace TeltaTia
             {
                 try
                 {
+                    lock (registryLock)
                     using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryKeyPath))
                     {
                         string targetDir = key == null ? null : key.GetValue("TargetDir") as string;
