@@ -17,6 +17,9 @@ namespace TeltaTia.Tests
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
             Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
+            // Mono's file dialogs keep the names last chosen in this file and offer them as the
+            // name is typed; the tests answer fresh dialogs.
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "mwf_config"));
         }
 
         public static string ProgramPath
