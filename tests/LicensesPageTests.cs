@@ -113,12 +113,7 @@ namespace TeltaTia.Tests
 
         private void Reload(Action start)
         {
-            ManualResetEvent loaded = new ManualResetEvent(false);
-            WaitCallback onLoaded = state => loaded.Set();
-            form.QuickLoadPrerequisitesCompleted += onLoaded;
-            start();
-            Assert.True(loaded.WaitOne(15000), "QuickLoadPrerequisitesCompleted was not raised.");
-            form.QuickLoadPrerequisitesCompleted -= onLoaded;
+            ServiceSetup.Load(form, start);
             UiThread.Run(() => UiThread.Pump(200));
         }
 

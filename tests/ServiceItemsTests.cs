@@ -21,16 +21,6 @@ namespace TeltaTia.Tests
             return form;
         }
 
-        private static void Load(MainForm form, Action start)
-        {
-            ManualResetEvent loaded = new ManualResetEvent(false);
-            WaitCallback onLoaded = state => loaded.Set();
-            form.QuickLoadPrerequisitesCompleted += onLoaded;
-            start();
-            Assert.True(loaded.WaitOne(15000), "QuickLoadPrerequisitesCompleted was not raised.");
-            form.QuickLoadPrerequisitesCompleted -= onLoaded;
-        }
-
         [Fact]
         public void ItemsAreBuiltFromTheInstancesAndEnableServicesOnceTheKitIsThere()
         {
@@ -44,7 +34,7 @@ namespace TeltaTia.Tests
             Assert.All(form.ServiceItems, x => Assert.Equal("NoData", x.ServiceStatus));
 
             ServiceSetup.CopyKit(MainForm.InstallFolder);
-            Load(form, () => form.QuickLoadPrerequisites(form.ServiceItems));
+            ServiceSetup.Load(form, () => form.QuickLoadPrerequisites(form.ServiceItems));
 
             Assert.All(form.ServiceItems, x => Assert.Equal(DataGridMenuItemIndex.Services, x.LastEnabledRowIdx));
             Assert.All(form.ServiceItems, x => Assert.Equal("8733", x.ServicePort));
@@ -98,7 +88,7 @@ namespace TeltaTia.Tests
 
             // Without the kit a service not installed enables nothing beyond Getting Started.
             Directory.Delete(MainForm.InstallFolder, true);
-            Load(form, () => form.QuickLoadServicePrerequisites(item));
+            ServiceSetup.Load(form, () => form.QuickLoadServicePrerequisites(item));
             Assert.Equal(DataGridMenuItemIndex.GettingStarted, item.LastEnabledRowIdx);
         }
 

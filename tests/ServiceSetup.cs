@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Threading;
+using Xunit;
 using Microsoft.Win32;
 
 namespace TeltaTia.Tests
@@ -26,6 +29,17 @@ namespace TeltaTia.Tests
             Directory.CreateDirectory(folder);
             foreach (string file in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(TestEnvironment.ProgramPath), "Install")))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
+        }
+
+        /// <summary>Runs start and waits until the form raises QuickLoadPrerequisitesCompleted.</summary>
+        public static void Load(MainForm form, Action start)
+        {
+            ManualResetEvent loaded = new ManualResetEvent(false);
+            WaitCallback onLoaded = state => loaded.Set();
+            form.QuickLoadPrerequisitesCompleted += onLoaded;
+            start();
+            Assert.True(loaded.WaitOne(15000), "QuickLoadPrerequisitesCompleted was not raised.");
+            form.QuickLoadPrerequisitesCompleted -= onLoaded;
         }
 
         public static RegistryKey ServiceKey(string serviceName)
