@@ -131,16 +131,35 @@ namespace TeltaTia.Tests
                 Sample sample = new Sample { Port = 1500 };
                 grid.SelectedObject = sample;
                 Func<string> shown = () => string.Join(",", Rows(grid.SelectedGridItem.Parent ?? grid.SelectedGridItem).OrderBy(n => n));
+                // Mono's grid rebuilds its toolbar on each selection: the filter items stay on it.
+                ToolStrip toolbar = grid.Controls.OfType<ToolStrip>().First();
+                Action onToolbar = () =>
+                {
+                    ToolStripItem[] items = toolbar.Items.Cast<ToolStripItem>().ToArray();
+                    Assert.IsType<ToolStripSeparator>(items[items.Length - 4]);
+                    Assert.Equal(new ToolStripItem[] { grid.FilterTextBox, grid.FilterClearButton, grid.FilterNonDefaultValuesButton }, items.Skip(items.Length - 3));
+                    Assert.True(grid.FilterTextBox.Bounds.Width > 0);
+                };
                 Assert.Same(sample, grid.SelectedObject);
                 Assert.Equal("Host,HostAlias,Port,Secure", shown());
+                onToolbar();
 
-                grid.FilterTextBox.Text = "HOST";
+                grid.FilterTextBox.Focus();
+                foreach (char typed in "HOST")
+                {
+                    grid.FilterTextBox.AppendText(typed.ToString());
+                    onToolbar();
+                    Assert.True(grid.FilterTextBox.Focused);
+                }
+                Assert.Equal("HOST", grid.FilterTextBox.Text);
                 Assert.Equal("Host,HostAlias", shown());
                 grid.FilterClearButton.PerformClick();
                 Assert.Equal("", grid.Filter);
+                onToolbar();
 
                 grid.FilterNonDefaultValuesButton.PerformClick();
                 Assert.Equal("Port", shown());
+                onToolbar();
                 sample.HostAlias = "db";
                 grid.FilterTextBox.Text = "host";
                 Assert.Equal("HostAlias", shown());

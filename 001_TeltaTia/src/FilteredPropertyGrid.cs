@@ -124,7 +124,7 @@ namespace TeltaTia {
                     _WrapperSelectedObject.OriginalSelectedObject = value;
                 }
                 this.Refresh();
-                base.SelectedObject = _WrapperSelectedObject;
+                this.SelectWrapper();
             }
         }
 
@@ -175,6 +175,8 @@ namespace TeltaTia {
                 FilterTextBox.ToolTipText = "Type here to filter properties in the grid";
                 FilterTextBox.TextChanged += FilterTextBox_TextChanged;
                 FilterTextBox.Visible = this.ShowFilter;
+                // Mono sizes a toolbar text box to its text: an empty filter box would have no width.
+                FilterTextBox.TextBox.MinimumSize = new Size(100, 0);
                 _ToolStrip.Items.Add(FilterTextBox);
 
                 // Reads the images embedded for this class; a missing entry leaves the button
@@ -293,7 +295,18 @@ namespace TeltaTia {
             // Mono's grid puts the wrapped object in the wrapper's place once it reads a row; the
             // wrapper is handed back so the rows shown are the filtered ones.
             if (base.SelectedObject != null && base.SelectedObject != _WrapperSelectedObject) {
-                base.SelectedObject = _WrapperSelectedObject;
+                this.SelectWrapper();
+            }
+        }
+
+        /// <summary>
+        /// Mono's grid clears and rebuilds its toolbar each time an object is selected, dropping
+        /// the filter items; they are put back (the filter box keeps its text and focus).
+        /// </summary>
+        private void SelectWrapper() {
+            base.SelectedObject = _WrapperSelectedObject;
+            if (_ToolStrip != null && !_ToolStrip.Items.Contains(FilterTextBox)) {
+                _ToolStrip.Items.AddRange(new ToolStripItem[] { _FilterSeparator, FilterTextBox, FilterClearButton, FilterNonDefaultValuesButton });
             }
         }
 
