@@ -1,12 +1,18 @@
 #!/bin/bash
-# Starts the admin tool on this machine: builds it, starts the SQL Server stand-in on
+# Starts the admin tool on this machine: builds it (see below), starts the SQL Server stand-in on
 # 127.0.0.1:14330 (the port the kit's connection string names), then runs the program under Mono
 # with the Windows programs' stand-ins (stubs/bin) on PATH and a registry of its own in .run/.
-# On first start that registry gets Windows' list of SQL Server instances: MSSQLSERVER and INST1.
-# Set WMI_REPOSITORY to a copy of stubs/System.Management/cluster.xml to run as a cluster node.
+# On first start that registry gets Windows' list of SQL Server instances: MSSQLSERVER and INST1,
+# and the program is installed there as its installer does (TargetDir, the kit's default config).
+# WMI answers from .run/wmi.xml, a copy of stubs/System.Management/standalone.xml (a standalone
+# machine); set WMI_REPOSITORY to a copy of stubs/System.Management/cluster.xml to run as a cluster node.
 set -e
 cd "$(dirname "$0")/.."
-dotnet build SQLDataCollectionServiceAdmin.csproj -v q -nologo
+# The program is built while its code is newer than it: the self-update replaces it in place.
+program=bin/Debug/net48/SQLDataCollectionServiceAdmin.exe
+if [ ! -f "$program" ] || [ -n "$(find 001_TeltaTia 002_TeltaTia stubs/System.* stubs/Microsoft.* SQLDataCollectionServiceAdmin.csproj -type f -newer "$program" -not -path '*/bin/*' -not -path '*/obj/*' -print -quit)" ]; then
+    dotnet build SQLDataCollectionServiceAdmin.csproj -v q -nologo
+fi
 dotnet build stubs/SqlServer/SqlServer.csproj -v q -nologo
 run="$PWD/.run"
 instances="$run/registry/LocalMachine/software/microsoft/microsoft sql server/instance names/sql"
@@ -17,4 +23,11 @@ fi
 mono stubs/SqlServer/bin/Debug/net48/SqlServer.exe 14330 "$run/repository.xml" &
 trap "kill $!" EXIT
 export PATH="$PWD/stubs/bin:$PATH" MONO_IOMAP=all MONO_REGISTRY_PATH="$run/registry"
-mono bin/Debug/net48/SQLDataCollectionServiceAdmin.exe "$@"
+if [ -z "$WMI_REPOSITORY" ]; then
+    [ -f "$run/wmi.xml" ] || cp stubs/System.Management/standalone.xml "$run/wmi.xml"
+    export WMI_REPOSITORY="$run/wmi.xml"
+fi
+if ! grep -qs TargetDir "$run/registry/LocalMachine/software/enterprise software solutions/sql data collection service/values.xml"; then
+    mono /usr/lib/mono/4.5/installutil.exe "$program"
+fi
+mono "$program" "$@"
