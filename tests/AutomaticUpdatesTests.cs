@@ -324,6 +324,8 @@ namespace TeltaTia.Tests
             string config = Path.Combine(baseFolder, "SQLDataCollectionService$INST1", "SQLDataCollectionService.exe.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("8733", "9100"));
             File.WriteAllText(Path.Combine(MainForm.InstallFolder, "SQLDataCollectionService.exe"), "service 2");
+            File.WriteAllText(Path.Combine(baseFolder, "SQLDataCollectionServiceAdmin.exe.config"), "program 1");
+            File.WriteAllText(Path.Combine(MainForm.InstallFolder, "SQLDataCollectionServiceAdmin.exe.config"), "program 2");
             string logFile;
             using (FileTraceListener existingLog = new FileTraceListener(MainForm.LogFolder))
                 logFile = existingLog.LogFilePath;
@@ -335,6 +337,9 @@ namespace TeltaTia.Tests
                 Assert.True(waitFor.HasExited);
             }
 
+            // The program's own files in BaseFolder are replaced by the kit's copies, no other file is added there.
+            Assert.Equal("program 2", File.ReadAllText(Path.Combine(baseFolder, "SQLDataCollectionServiceAdmin.exe.config")));
+            Assert.False(File.Exists(Path.Combine(baseFolder, "SQLDataCollectionService.exe")));
             foreach (ServiceItem item in form.ServiceItems)
                 Assert.Equal("service 2", File.ReadAllText(Path.Combine(item.ServiceFolder, "SQLDataCollectionService.exe")));
             Assert.Contains("9100", File.ReadAllText(config));
@@ -344,6 +349,7 @@ namespace TeltaTia.Tests
                 Assert.Equal(ServiceControllerStatus.Stopped, controller.Status);
             string log = File.ReadAllText(logFile);
             Assert.Contains("SelfUpdate: Waiting for process", log);
+            Assert.Contains("SQLDataCollectionServiceAdmin.exe.config' has been replaced", log);
             Assert.Contains("'SQLDataCollectionService$INST1' service has been updated", log);
         }
     }

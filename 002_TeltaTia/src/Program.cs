@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -10,7 +11,8 @@ namespace TeltaTia
         /// <summary>
         /// The main entry point for the application. Arguments have the form /name:value:
         /// /action:selfupdate waits for the process /waitfor: to exit, logs into the file /logfile:
-        /// in MainForm's log folder and updates the installed services from the kit; /ui:no shows
+        /// in MainForm's log folder, replaces the program's files in BaseFolder with the kit's copies
+        /// and updates the installed services from the kit; /ui:no shows
         /// no window.
         /// </summary>
         [STAThread]
@@ -65,6 +67,24 @@ namespace TeltaTia
                 {
                     // It has exited.
                 }
+            }
+
+            // The kit's copies of the program's own files replace those in BaseFolder.
+            try
+            {
+                foreach (string file in Directory.GetFiles(MainForm.InstallFolder))
+                {
+                    string programFile = Path.Combine(MainForm.BaseFolder, Path.GetFileName(file));
+                    if (File.Exists(programFile))
+                    {
+                        File.Copy(file, programFile, true);
+                        FileTraceListener.WriteLineInfo("SelfUpdate: '{0}' has been replaced.", programFile);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                FileTraceListener.WriteLineException("SelfUpdate: Replacing the program's files failed: {0}", e);
             }
 
             FileTraceListener.WriteLineInfo("SelfUpdate: Updating the installed services from '{0}'.", MainForm.InstallFolder);
