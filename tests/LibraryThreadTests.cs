@@ -7,8 +7,15 @@ using Xunit;
 namespace TeltaTia.Tests
 {
     /// <summary>
-    /// AsyncTask, WorkerThread, TimerThread and WorkerThreadHelper of 001_TeltaTia.
+    /// AsyncTask, WorkerThread, TimerThread and WorkerThreadHelper of 001_TeltaTia. They run alone,
+    /// after the other classes: StopAllThreads and AbortAllThreads reach every registered thread.
     /// </summary>
+    [CollectionDefinition("Thread registry", DisableParallelization = true)]
+    public class ThreadRegistryCollection
+    {
+    }
+
+    [Collection("Thread registry")]
     public class LibraryThreadTests
     {
         private static bool Until(Func<bool> condition, int milliseconds = 10000)
@@ -97,6 +104,24 @@ namespace TeltaTia.Tests
             Assert.Equal(WorkerThreadStatus.None, polite.Status);
             Assert.False(WorkerThreadHelper.ThreadItemExists(polite.Id));
 
+            // StopThread() only asks; a stopped worker starts again; StopThread(true) waits for a
+            // running worker and returns for a finished one.
+            started.Reset();
+            left = false;
+            WorkerThread asked = new WorkerThread("Library test asked");
+            WaitCallback leaveWhenAsked = state => { started.Set(); while (!asked.IsStopping()) Thread.Sleep(10); Thread.Sleep(100); left = true; };
+            asked.StartThread(leaveWhenAsked);
+            Assert.True(started.WaitOne(5000));
+            asked.StopThread();
+            Assert.True(Until(() => left && asked.IsStopped()));
+            started.Reset();
+            left = false;
+            Assert.True(asked.StartThread(leaveWhenAsked));
+            Assert.True(started.WaitOne(5000));
+            asked.StopThread(true);
+            Assert.True(left);
+            Assert.True(System.Threading.Tasks.Task.Run(() => asked.StopThread(true)).Wait(5000));
+
             started.Reset();
             bool finished = false;
             WorkerThread stubborn = new WorkerThread("Library test stubborn");
@@ -152,12 +177,47 @@ namespace TeltaTia.Tests
         }
 
         [Fact]
+        public void TimerThreadRunsWhenAskedSoonAfterARunAndStaysStoppedWhenStoppedDuringOne()
+        {
+            int ticks = 0;
+            object onceState = null;
+            TimerThread timer = TimerThread.Start(state =>
+            {
+                if ("fail".Equals(state))
+                    throw new InvalidOperationException("failed");
+                if (state != null)
+                    onceState = state;
+                else
+                    Interlocked.Increment(ref ticks);
+            }, null, 0, 3000, "Library test slow timer");
+            Assert.True(Until(() => ticks == 1 && timer.LastEndTime != DateTime.MinValue));
+            Assert.True(timer.ExecuteOnce("once"));
+            Assert.Equal("once", onceState);
+            Assert.Throws<InvalidOperationException>(() => timer.ExecuteOnce("fail"));
+            Assert.Null(timer.ObjectState);
+            Assert.True(timer.RestartTimer());
+            Assert.True(Until(() => ticks == 2, 1500));
+            timer.StopThread();
+
+            ticks = 0;
+            ManualResetEvent release = new ManualResetEvent(false);
+            timer = TimerThread.Start(state => { Interlocked.Increment(ref ticks); release.WaitOne(); }, null, 0, 50, "Library test blocked timer");
+            Assert.True(Until(() => ticks == 1));
+            Assert.True(timer.StopTimer());
+            release.Set();
+            Assert.True(Until(() => timer.LastEndTime != DateTime.MinValue));
+            Thread.Sleep(300);
+            Assert.Equal(1, ticks);
+            timer.StopThread();
+        }
+
+        [Fact]
         public void WorkerThreadHelperTracksAndStopsItsThreads()
         {
             CountdownEvent started = new CountdownEvent(2);
             WorkerThread first = new WorkerThread("Library test first"), second = new WorkerThread("Library test second");
             foreach (WorkerThread worker in new[] { first, second })
-                worker.StartThread(state => { started.Signal(); Thread.Sleep(Timeout.Infinite); });
+                worker.StartThread(state => { started.Signal(); while (!worker.IsStopping()) Thread.Sleep(10); });
             Assert.True(started.Wait(5000));
             Assert.True(WorkerThreadHelper.GetCopyOfWorkerThreadItems().ContainsKey(first.Id));
             Assert.True(WorkerThreadHelper.ThreadItemExists(second.Id));
@@ -166,6 +226,17 @@ namespace TeltaTia.Tests
             Assert.True(Until(() => !first.IsRunning() && !second.IsRunning()));
             Assert.False(WorkerThreadHelper.ThreadItemExists(first.Id));
             Assert.False(WorkerThreadHelper.ThreadItemExists(second.Id));
+
+            // A timer between ticks is stopped too.
+            int ticks = 0;
+            TimerThread timer = TimerThread.Start(state => Interlocked.Increment(ref ticks), null, 0, 50, "Library test idle timer");
+            Assert.True(Until(() => ticks >= 1 && timer.LastEndTime != DateTime.MinValue));
+            WorkerThreadHelper.AbortAllThreads();
+            Thread.Sleep(100);
+            int abortedAt = ticks;
+            Thread.Sleep(300);
+            Assert.Equal(abortedAt, ticks);
+            timer.StopThread();
         }
     }
 }

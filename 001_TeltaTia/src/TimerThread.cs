@@ -75,6 +75,9 @@ namespace TeltaTia
             // registers it on its first tick instead.
             WorkerThreadHelper.AddThreadItem(this);
 
+            // A new start clears an earlier stop request, so the ticks of a stopped timer run again.
+            SetStoppingEvent(false);
+
             return SetTimer(callback, state, dueTime, period, threadName, currentAction, suspendTimerDuringExecution);
         }
 
@@ -94,7 +97,7 @@ namespace TeltaTia
 
         public bool SetTimer(TimerCallback callback, object state, int dueTime, int period)
         {
-            return SetTimer(callback, state, dueTime, period, this.ThreadName, this.CurrentAction);
+            return SetTimer(callback, state, dueTime, period, this.ThreadName, this.CurrentAction, this.SuspendTimerDuringExecution);
         }
 
         public bool SetTimer(TimerCallback callback, object state, int dueTime, int period, string threadName = null, string currentAction = null, bool suspendTimerDuringExecution = true)
@@ -134,6 +137,9 @@ namespace TeltaTia
             try
             {
                 sw = this.Timer.Change(-1, -1);
+
+                // Recorded like ChangeTimer does, so a run in progress does not re-arm the timer.
+                DueTime = -1;
             }
             catch
             {
@@ -186,6 +192,9 @@ namespace TeltaTia
                 {
                     // Due time 0 fires immediately, then the timer repeats at the current Period.
                     sw = this.Timer.Change(0, Period);
+
+                    // Recorded, so a StopTimer during the run that follows is kept.
+                    DueTime = 0;
                 }
                 catch
                 {
@@ -252,20 +261,24 @@ namespace TeltaTia
 
         public bool ExecuteOnce(object state = null)
         {
-            if (IsRunning())
+            if (IsRunning() || IsStopping())
                 return false;
 
             // Runs the callback synchronously on the caller's thread with a temporary state, then
-            // restores the saved state. If the callback path throws, the saved state is not
-            // restored. The call can also be silently skipped by the guards in
-            // TimerCallbackFunction.
+            // restores the saved state, also when the callback throws. The null state tells
+            // TimerCallbackFunction that this is no timer tick, so the period check does not drop it.
             object objectState = this.ObjectState;
 
             this.ObjectState = state;
 
-            TimerCallbackFunction(this);
-
-            this.ObjectState = objectState;
+            try
+            {
+                TimerCallbackFunction(null);
+            }
+            finally
+            {
+                this.ObjectState = objectState;
+            }
 
             return true;
         }
@@ -310,10 +323,14 @@ namespace TeltaTia
             if (IsRunning() || IsStopping())
                 return;
 
-            // A tick arriving less than Period ms after the last run ended is dropped. Example:
-            // Period = 1000 and the last run ended 400 ms ago, so the tick is ignored. Before the
-            // first run, LastEndTime is MinValue and the check is skipped.
-            if (LastEndTime != DateTime.MinValue &&
+            // A tick of a timer that keeps firing during runs is dropped when it arrives less than
+            // Period ms after the last run ended. Example: Period = 1000 and the last run ended 400
+            // ms ago, so the tick is ignored. Before the first run, LastEndTime is MinValue and the
+            // check is skipped. A timer suspended during runs is re-armed one Period after each
+            // run ends, so an earlier tick on it was asked for (RestartTimer, ResumeTimer,
+            // ChangeTimer) and runs, as does a call from ExecuteOnce.
+            if (state != null && !this.SuspendTimerDuringExecution &&
+                LastEndTime != DateTime.MinValue &&
                 (DateTime.Now - this.LastEndTime).TotalMilliseconds < this.Period)
             {
                 // This function is being called more often than the period specified...
@@ -325,13 +342,15 @@ namespace TeltaTia
             int dueTime = this.DueTime;
             int period = this.Period;
 
+            // This check is repeated right before the running flag is set, to narrow the window
+            // where two timer ticks on pool threads both get past the first guard. It stands
+            // outside the try, so a tick that leaves here does not run the finally, which belongs
+            // to the run in progress.
+            if (IsRunning() || IsStopping())
+                return;
+
             try
             {
-                // This check is repeated right before the running flag is set, to narrow the
-                // window where two timer ticks on pool threads both get past the first guard.
-                if (IsRunning() || IsStopping())
-                    return;
-
                 SetRunningEvent(true);
 
                 if (this.SuspendTimerDuringExecution)
@@ -381,8 +400,9 @@ namespace TeltaTia
                 if (SuspendTimerDuringExecution && Timer != null &&
                     !this.IsTimerSuspended)
                 {
-                    // If DueTime changed during the run, the new due time applies. Otherwise the
-                    // next run comes one Period after this one ended.
+                    // If DueTime changed during the run, the new due time applies (StopTimer's -1
+                    // keeps the timer disarmed). Otherwise the next run comes one Period after this
+                    // one ended.
                     if (DueTime != dueTime)
                         Timer.Change(DueTime, Period);
                     else

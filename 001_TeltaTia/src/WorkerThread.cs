@@ -114,9 +114,9 @@ namespace TeltaTia
             Status = WorkerThreadStatus.None;
 
             // Both events start unsignalled: a new instance is neither running nor stopping until
-            // its callback begins.
-            this._isRunningEvent = new ManualResetEvent(false);
-            this._isStoppingEvent = new ManualResetEvent(false);
+            // its callback begins. The slim events hold no OS handle, so nothing needs disposing.
+            this._isRunningEvent = new ManualResetEventSlim(false);
+            this._isStoppingEvent = new ManualResetEventSlim(false);
         }
 
         public WorkerThread(string threadName)
@@ -211,6 +211,9 @@ namespace TeltaTia
 
             Status = WorkerThreadStatus.Queued;
 
+            // A new start clears an earlier stop request, so a stopped worker runs again.
+            SetStoppingEvent(false);
+
             // Try to use the ThreadPool.
             if (!ThreadPool.QueueUserWorkItem(WaitCallbackFunction, this))
             {
@@ -238,7 +241,8 @@ namespace TeltaTia
         /// </summary>
         public void StopThread(bool waitToStop)
         {
-            StopThread(waitToStop, 0);
+            // -1: the thread is never aborted.
+            StopThread(waitToStop, -1);
         }
 
         /// <summary>
@@ -292,7 +296,7 @@ namespace TeltaTia
                     Status = WorkerThreadStatus.Stopped;
                 }
                 // Or wait for some time until it stops...
-                else if (abortAfter > 0 && !IsStopped(abortAfter * 1000) || IsRunning())
+                else if (abortAfter > 0 && !IsStopped(abortAfter * 1000) || abortAfter == 0 && IsRunning())
                 {
                     try
                     {
@@ -352,16 +356,14 @@ namespace TeltaTia
                 Status = WorkerThreadStatus.None;
 
                 RaiseStoppedEvent();
-
+            }
+            finally
+            {
                 ClearAllEvents();
 
                 // This static hook runs after every stop of every instance, not just this one.
                 if (AfterThreadStoppedCallback != null)
                     AfterThreadStoppedCallback();
-            }
-            catch
-            {
-
             }
         }
 
@@ -411,7 +413,7 @@ namespace TeltaTia
         /// <summary>
         /// Checkup variable to know if the thread is running an action.
         /// </summary>
-        private ManualResetEvent _isRunningEvent = null;
+        private ManualResetEventSlim _isRunningEvent = null;
         public void SetRunningEvent(bool isRunning)
         {
             if (isRunning)
@@ -434,18 +436,18 @@ namespace TeltaTia
 
         public bool IsRunning()
         {
-            return _isRunningEvent.WaitOne(0);
+            return _isRunningEvent.Wait(0);
         }
 
         public bool IsRunning(int millisecondsTimeout)
         {
-            return _isRunningEvent.WaitOne(millisecondsTimeout);
+            return _isRunningEvent.Wait(millisecondsTimeout);
         }
 
         /// <summary>
         /// Checkup variable to know when the thread is asking to stop.
         /// </summary>
-        private ManualResetEvent _isStoppingEvent = null;
+        private ManualResetEventSlim _isStoppingEvent = null;
         public void SetStoppingEvent(bool isStopping)
         {
             if (isStopping)
@@ -460,7 +462,7 @@ namespace TeltaTia
 
         public bool IsStopping()
         {
-            return this._isStoppingEvent.WaitOne(0);
+            return this._isStoppingEvent.Wait(0);
         }
 
         private int _checkStoppingCount = 0;
@@ -570,8 +572,8 @@ namespace TeltaTia
         private void WaitCallbackFunction(object state)
         {
             // A duplicate dispatch is dropped while a run is in progress or a stop has been
-            // requested. Because the stopping event is never reset here, a stopped instance cannot
-            // run again.
+            // requested. StartThread resets the stopping event, so only a stop requested after
+            // the start drops the run.
             if (IsRunning() || IsStopping())
                 return;
 

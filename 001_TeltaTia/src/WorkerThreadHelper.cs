@@ -112,15 +112,15 @@ namespace TeltaTia
                 {
                     try
                     {
-                        // Workers that are not currently executing have no recorded Thread and are
-                        // skipped. This includes timers between ticks, whose timers keep running.
-                        if (workerThread.Thread == null)
-                            continue;
-
                         // The timer is disarmed before the abort, so no new tick starts the
-                        // callback again.
+                        // callback again. This includes timers between ticks.
                         if (workerThread is TimerThread)
                             (workerThread as TimerThread).StopTimer();
+
+                        // Workers that are not currently executing have no recorded Thread and are
+                        // skipped.
+                        if (workerThread.Thread == null)
+                            continue;
 
                         if (workerThread.IsRunning())
                             workerThread.Thread.Abort();
