@@ -162,6 +162,14 @@ namespace TeltaTia.Tests
             Assert.Contains("Invalid namespace", Assert.Throws<ClusterManagerException>(() => Connect()).Message);
         }
 
+        /// <summary>As EventResourceStateChange names a network's new state (uint) and as the state reads back.</summary>
+        [Fact]
+        public void ANetworkThatIsDownIsNotNamedUnknown()
+        {
+            Assert.Equal("Down", Enum.GetName(typeof(StateNetwork), 1u));
+            Assert.Equal(new[] { "Unknown", "Down" }, new[] { (StateNetwork)(-1), (StateNetwork)1 }.Select(s => s.ToString()));
+        }
+
         [Fact]
         public void PossibleOwnersAreLeftAloneBeforeWindows2008()
         {

@@ -825,16 +825,14 @@ namespace TeltaTia.ClusterManager
 
 
     /// <summary>
-    /// Unknown and Down share the value 1, so a 1 cannot be told apart as either name, and ToString
-    /// may print either. default(StateNetwork) is 0, which is Unavailable. Switch statements cannot
-    /// have case labels for both Unknown and Down.
+    /// default(StateNetwork) is 0, which is Unavailable.
     /// </summary>
     public enum StateNetwork
     {
         /// <summary>
         /// Reserved for the system.
         /// </summary>
-        Unknown = 1,
+        Unknown = -1,
         /// <summary>
         /// Unavailable. 
         /// </summary>
