@@ -1,8 +1,11 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Microsoft.CSharp;
 using TeltaTia.ClusterManager;
 using Xunit;
 
@@ -160,6 +163,32 @@ namespace TeltaTia.Tests
 
             Environment.SetEnvironmentVariable("WMI_REPOSITORY", Path.Combine(TestEnvironment.Root, "none.xml"));
             Assert.Contains("Invalid namespace", Assert.Throws<ClusterManagerException>(() => Connect()).Message);
+        }
+
+        /// <summary>
+        /// Watchers that cannot reach the cluster end their threads and leave the program running. An
+        /// unhandled exception on a thread ends a program, not this test host: a program of its own runs them.
+        /// </summary>
+        [Fact]
+        public void WatchersThatCannotReachTheClusterLeaveTheProgramRunning()
+        {
+            string folder = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N"));
+            string bin = Path.GetDirectoryName(TestEnvironment.ProgramPath);
+            Directory.CreateDirectory(folder);
+            CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters(new[] { TestEnvironment.ProgramPath, Path.Combine(bin, "System.Management.dll") }, Path.Combine(folder, "watch.exe")) { GenerateExecutable = true },
+                "class P { static void Main() { using (var m = new TeltaTia.ClusterManager.ClusterManager { Machine = System.Environment.MachineName }) m.EnableWatchers();" +
+                " System.Threading.Thread.Sleep(500); System.Console.Write(\"running\"); } }");
+            Assert.False(compiled.Errors.HasErrors);
+            var start = new ProcessStartInfo("mono", Path.Combine(folder, "watch.exe")) { UseShellExecute = false, RedirectStandardOutput = true };
+            start.EnvironmentVariables["MONO_PATH"] = bin;
+            start.EnvironmentVariables["WMI_REPOSITORY"] = Path.Combine(folder, "none.xml");
+            using (Process process = Process.Start(start))
+            {
+                Assert.Equal("running", process.StandardOutput.ReadToEnd());
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
         }
 
         /// <summary>As EventResourceStateChange names a network's new state (uint) and as the state reads back.</summary>

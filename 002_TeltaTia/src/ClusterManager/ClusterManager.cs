@@ -1292,13 +1292,23 @@ namespace TeltaTia.ClusterManager
         /// <summary>
         /// The abort flag is read only between waits; each WaitForNextEvent gives up after the
         /// 1-second timeout, which throws and is swallowed. That keeps shutdown latency near one
-        /// second. Setup failures before the loop are not caught and end the thread.
+        /// second. A setup failure before the loop (machine unreachable, credentials refused) is
+        /// traced and ends the thread.
         /// </summary>
         void ThreadWatcherResourceStateChange()
         {
             var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-            var managementEventWatcher = GetEventResourceStateChange(managementScope);
+            ManagementEventWatcher managementEventWatcher;
+            try
+            {
+                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
+                managementEventWatcher = GetEventResourceStateChange(managementScope);
+            }
+            catch (Exception ex)
+            {
+                FileTraceListener.WriteLineException("Watching the resource state changes of the cluster failed: {0}", ex.Message);
+                return;
+            }
             while (!_abortThreadResourceStateChange)
             {
                 try
@@ -1326,8 +1336,17 @@ namespace TeltaTia.ClusterManager
         void ThreadWatcherGroupStateChange()
         {
             var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-            var managementEventWatcher = GetEventGroupStateChange(managementScope);
+            ManagementEventWatcher managementEventWatcher;
+            try
+            {
+                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
+                managementEventWatcher = GetEventGroupStateChange(managementScope);
+            }
+            catch (Exception ex)
+            {
+                FileTraceListener.WriteLineException("Watching the group state changes of the cluster failed: {0}", ex.Message);
+                return;
+            }
             while (!_abortThreadGroupStateChange)
             {
                 try
@@ -1350,8 +1369,17 @@ namespace TeltaTia.ClusterManager
         void ThreadWatcherObjectAdd()
         {
             var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-            var managementEventWatcher = GetEventClusterObjectAdd(managementScope);
+            ManagementEventWatcher managementEventWatcher;
+            try
+            {
+                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
+                managementEventWatcher = GetEventClusterObjectAdd(managementScope);
+            }
+            catch (Exception ex)
+            {
+                FileTraceListener.WriteLineException("Watching the added cluster objects of the cluster failed: {0}", ex.Message);
+                return;
+            }
             while (!_abortThreadObjectAdd)
             {
                 try
@@ -1374,8 +1402,17 @@ namespace TeltaTia.ClusterManager
         void ThreadWatcherObjectRemove()
         {
             var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-            var managementEventWatcher = GetEventClusterObjectRemove(managementScope);
+            ManagementEventWatcher managementEventWatcher;
+            try
+            {
+                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
+                managementEventWatcher = GetEventClusterObjectRemove(managementScope);
+            }
+            catch (Exception ex)
+            {
+                FileTraceListener.WriteLineException("Watching the removed cluster objects of the cluster failed: {0}", ex.Message);
+                return;
+            }
             while (!_abortThreadObjectRemove)
             {
                 try
