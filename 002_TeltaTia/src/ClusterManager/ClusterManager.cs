@@ -478,10 +478,9 @@ namespace TeltaTia.ClusterManager
                 var clusterResourceCollection = new List<ClusterResource>();
 
                 // The filter compares against the whole object path held in GroupComponent, so the
-                // group name sits in single quotes inside a double-quoted WQL literal. Only
-                // backslashes are doubled here, so a group name holding a quote changes the query
-                // text.
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + groupName.Replace(@"\", @"\\") + @"'""");
+                // group name sits in single quotes inside a double-quoted WQL literal. Backslashes are
+                // doubled and both quote characters escaped, so no group name changes the query text.
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + groupName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject groupToResource in col)
@@ -517,7 +516,7 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var clusterResourceCollection = new List<string>();
 
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + groupName.Replace(@"\", @"\\") + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + groupName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject groupToResource in col)
@@ -815,9 +814,9 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var resources = new List<ClusterResource>();
 
-                // The resource name is inserted without escaping, so a name holding a quote or
-                // backslash changes the query.
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + resourceName + @"'""");
+                // The resource name is escaped as the group name above, so a name holding a quote or
+                // backslash does not change the query.
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject resourceToResource in col)
@@ -851,7 +850,7 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var resources = new List<string>();
 
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + resourceName + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject resourceToResource in col)
@@ -997,9 +996,9 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var nodes = new List<ClusterNode>();
 
-                // The name is inserted without escaping. Node names in PartComponent are not
-                // unescaped for backslashes, unlike the resource paths above.
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + resourceName + @"'""");
+                // The name is escaped as above. Node names in PartComponent are not unescaped for
+                // backslashes, unlike the resource paths above.
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject node in col)
@@ -1033,7 +1032,7 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var nodes = new List<string>();
 
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + resourceName + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject node in col)
@@ -1070,9 +1069,9 @@ namespace TeltaTia.ClusterManager
 
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 // The name is placed inside a double-quoted object path within a single-quoted WQL
-                // literal, so only backslashes are doubled. Example: R\1 is matched as
-                // MSCluster_Resource.Name="R\\1".
-                var queryObj = new ObjectQuery(string.Format("SELECT * FROM MSCluster_NodeToActiveResource where PartComponent='MSCluster_Resource.Name=\"{0}\"'", resourceName.Replace(@"\", @"\\")));
+                // literal: backslashes are doubled and both quote characters escaped. Example: R\1 is
+                // matched as MSCluster_Resource.Name="R\\1".
+                var queryObj = new ObjectQuery(string.Format("SELECT * FROM MSCluster_NodeToActiveResource where PartComponent='MSCluster_Resource.Name=\"{0}\"'", resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"")));
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var managementObjectCollection = GetManagementObjectCollection(searcher);
                 if (managementObjectCollection != null && managementObjectCollection.Count > 0)
