@@ -91,8 +91,8 @@ namespace TeltaTia.ClusterManager
             LoadFromManagementObject(queryObj);
         }
         /// <summary>
-        /// Overwrites every property from the given object; it does not replace Instance, which
-        /// save still writes to.
+        /// Overwrites every property from the given object, disposing the PrivateProperties it
+        /// replaces; it does not replace Instance, which save still writes to.
         /// </summary>
         public void LoadFromManagementObject(ManagementObject queryObj)
         {   
@@ -115,6 +115,8 @@ namespace TeltaTia.ClusterManager
             Name = ClusterManager.GetPropertyValue<string>(queryObj, "Name");
             PendingTimeout = ClusterManager.GetPropertyValue<uint?>(queryObj, "PendingTimeout");
             PersistentState = ClusterManager.GetPropertyValue<bool>(queryObj, "PersistentState");
+            if (PrivateProperties != null)
+                PrivateProperties.Dispose();
             PrivateProperties = new ClusterPrivateProperties(queryObj);
             QuorumCapable = ClusterManager.GetPropertyValue<bool>(queryObj, "QuorumCapable");
             RegistryCheckpoints = ClusterManager.GetPropertyValue<string[]>(queryObj, "RegistryCheckpoints");
@@ -190,6 +192,8 @@ namespace TeltaTia.ClusterManager
         }
         public void Dispose()
         {
+            if (PrivateProperties != null)
+                PrivateProperties.Dispose();
             if(Instance != null)
                 Instance.Dispose();
         }
