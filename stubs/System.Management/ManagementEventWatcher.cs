@@ -50,7 +50,7 @@ namespace System.Management
                 {
                     int left = Options.Timeout == TimeSpan.MaxValue ? Timeout.Infinite : (int)Math.Max(0, (Options.Timeout - watch.Elapsed).TotalMilliseconds);
                     if (left == 0 || !Monitor.Wait(_events, left))
-                        throw new ManagementException("Timed out");
+                        throw new ManagementException("Timed out", ManagementStatus.Timedout);
                 }
                 return _events.Dequeue();
             }

@@ -5,8 +5,22 @@ namespace System.Management
     public class ManagementException : SystemException
     {
         internal ManagementException(string message)
-            : base(message)
+            : this(message, ManagementStatus.Failed)
         {
         }
+
+        internal ManagementException(string message, ManagementStatus errorCode)
+            : base(message)
+        {
+            ErrorCode = errorCode;
+        }
+
+        public ManagementStatus ErrorCode { get; private set; }
+    }
+
+    public enum ManagementStatus
+    {
+        Failed = unchecked((int)0x80041001),
+        Timedout = 0x40004
     }
 }

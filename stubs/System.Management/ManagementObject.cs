@@ -142,13 +142,18 @@ namespace System.Management
         {
         }
 
+        public ManagementClass(ManagementScope scope, ManagementPath path, ObjectGetOptions options)
+            : this(new ManagementPath(scope.Path + ":" + path))
+        {
+        }
+
         private ManagementClass(ManagementPath path)
             : base(path, new XElement("object", new XAttribute("class", path.RelativePath)))
         {
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> _items;
 
@@ -166,9 +171,13 @@ namespace System.Management
         {
             return _items.GetEnumerator();
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly ManagementScope _scope;
         private readonly ObjectQuery _query;
@@ -184,6 +193,10 @@ namespace System.Management
             if (!_scope.IsConnected)
                 _scope.Connect();
             return new ManagementObjectCollection(Repository.Query(_scope.Path, _query.QueryString));
+        }
+
+        public void Dispose()
+        {
         }
     }
 
@@ -206,6 +219,10 @@ namespace System.Management
     }
 
     public class InvokeMethodOptions
+    {
+    }
+
+    public class ObjectGetOptions
     {
     }
 }

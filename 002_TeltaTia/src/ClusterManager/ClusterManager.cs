@@ -571,9 +571,9 @@ namespace TeltaTia.ClusterManager
 
         #region Create Resource
         /// <summary>
-        /// The method is invoked on a ManagementClass built from Scope alone, so Domain, Username,
-        /// Password and Authentication are not applied to this call, unlike the queries. The new
-        /// resource is then read back by name and can be null if the lookup finds nothing.
+        /// The method is invoked on a ManagementClass in a scope connected as the queries are, with
+        /// Domain, Username, Password and Authentication. The new resource is then read back by name
+        /// and can be null if the lookup finds nothing.
         /// </summary>
         public ClusterResource CreateResource(string groupName, string resourceName, string resourceType, bool separateMonitor = false)
         {
@@ -586,7 +586,7 @@ namespace TeltaTia.ClusterManager
 
             try
             {
-                var clusterResource = new ManagementClass(Scope + ":MSCluster_Resource");
+                var clusterResource = new ManagementClass(GetScope(Scope, Domain, Machine, Username, Password, Authentication), new ManagementPath("MSCluster_Resource"), null);
                 using (var inParams = clusterResource.GetMethodParameters("CreateResource"))
                 {
                     inParams["Group"] = groupName;
@@ -1316,15 +1316,22 @@ namespace TeltaTia.ClusterManager
                     // 1.
                     managementEventWatcher.Options = new EventWatcherOptions(null, timeOutWatcher, 1);
                     var baseEvent = new EventResourceStateChange(managementEventWatcher.WaitForNextEvent());
-                    // The handler runs on this watcher thread, and exceptions it throws are
-                    // swallowed by the catch below.
+                    // The handler runs on this watcher thread; exceptions it throws are traced by
+                    // the catch below.
                     if (m_OnResourceStateChange != null)
                         m_OnResourceStateChange(this, baseEvent);
 
                 }
-                catch
+                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
                 {
-                    // Ignore 
+                    // No event within timeOutWatcher: wait again.
+                }
+                catch (Exception ex)
+                {
+                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
+                    // do not spin.
+                    FileTraceListener.WriteLineException("Watching the resource state changes of the cluster failed: {0}", ex.Message);
+                    Thread.Sleep(timeOutWatcher);
                 }
             }
             // Reached only through the flag; an abort skips this cleanup.
@@ -1356,9 +1363,16 @@ namespace TeltaTia.ClusterManager
                         m_OnGroupStateChange(this, baseEvent);
 
                 }
-                catch
+                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
                 {
-                    // Ignore 
+                    // No event within timeOutWatcher: wait again.
+                }
+                catch (Exception ex)
+                {
+                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
+                    // do not spin.
+                    FileTraceListener.WriteLineException("Watching the group state changes of the cluster failed: {0}", ex.Message);
+                    Thread.Sleep(timeOutWatcher);
                 }
             }
             managementEventWatcher.Stop();
@@ -1389,9 +1403,16 @@ namespace TeltaTia.ClusterManager
                         m_OnClusterObjectAdd(this, baseEvent);
 
                 }
-                catch
+                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
                 {
-                    // Ignore 
+                    // No event within timeOutWatcher: wait again.
+                }
+                catch (Exception ex)
+                {
+                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
+                    // do not spin.
+                    FileTraceListener.WriteLineException("Watching the added cluster objects of the cluster failed: {0}", ex.Message);
+                    Thread.Sleep(timeOutWatcher);
                 }
             }
             managementEventWatcher.Stop();
@@ -1421,9 +1442,16 @@ namespace TeltaTia.ClusterManager
                     if (m_OnClusterObjectRemove != null)
                         m_OnClusterObjectRemove(this, baseEvent);
                 }
-                catch
+                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
                 {
-                    // Ignore 
+                    // No event within timeOutWatcher: wait again.
+                }
+                catch (Exception ex)
+                {
+                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
+                    // do not spin.
+                    FileTraceListener.WriteLineException("Watching the removed cluster objects of the cluster failed: {0}", ex.Message);
+                    Thread.Sleep(timeOutWatcher);
                 }
             }
             managementEventWatcher.Stop();
@@ -1483,13 +1511,15 @@ namespace TeltaTia.ClusterManager
             managementScope.Path = new ManagementPath(managementScope.Path.ToString().Replace(@"root\MSCluster", @"root\CIMV2"));
             managementScope.Connect();
             var queryObj = new ObjectQuery("select * from Win32_OperatingSystem");
-            var searcher = new ManagementObjectSearcher(managementScope, queryObj);
-            var managementObjectCollection = searcher.Get();
             ManagementObject current = null;
-            foreach (ManagementObject mObject in managementObjectCollection)
+            using (var searcher = new ManagementObjectSearcher(managementScope, queryObj))
+            using (var managementObjectCollection = searcher.Get())
             {
-                current = mObject;
-                break;
+                foreach (ManagementObject mObject in managementObjectCollection)
+                {
+                    current = mObject;
+                    break;
+                }
             }
             var operationSystem = WindowsOperationSystem.Unknown;
             if (current != null)
@@ -1555,19 +1585,22 @@ namespace TeltaTia.ClusterManager
         }
 
         /// <summary>
-        /// Copies the results into a list so callers can index them and read Count more than once.
-        /// Reading collection.Count enumerates the results, and the foreach then enumerates them
-        /// again.
+        /// Copies the results into a list so callers can index them and read Count more than once,
+        /// then disposes the searcher and the collection. Reading collection.Count enumerates the
+        /// results, and the foreach then enumerates them again.
         /// </summary>
         internal static List<ManagementObject> GetManagementObjectCollection(ManagementObjectSearcher searcher)
         {
-            ManagementObjectCollection collection = searcher.Get();
-            var searchResultsCollection = new List<ManagementObject>(collection.Count);
-            foreach (ManagementObject num in collection)
+            using (searcher)
+            using (ManagementObjectCollection collection = searcher.Get())
             {
-                searchResultsCollection.Add(num);
+                var searchResultsCollection = new List<ManagementObject>(collection.Count);
+                foreach (ManagementObject num in collection)
+                {
+                    searchResultsCollection.Add(num);
+                }
+                return searchResultsCollection;
             }
-            return searchResultsCollection;
         }
 
         /// <summary>
