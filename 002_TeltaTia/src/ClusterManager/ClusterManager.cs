@@ -478,10 +478,9 @@ namespace TeltaTia.ClusterManager
                 var clusterResourceCollection = new List<ClusterResource>();
 
                 // The filter compares against the whole object path held in GroupComponent, so the
-                // group name sits in single quotes inside a double-quoted WQL literal. Only
-                // backslashes are doubled here, so a group name holding a quote changes the query
-                // text.
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + groupName.Replace(@"\", @"\\") + @"'""");
+                // group name sits in single quotes inside a double-quoted WQL literal. Backslashes are
+                // doubled and both quote characters escaped, so no group name changes the query text.
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + groupName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject groupToResource in col)
@@ -517,7 +516,7 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var clusterResourceCollection = new List<string>();
 
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + groupName.Replace(@"\", @"\\") + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + groupName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject groupToResource in col)
@@ -572,9 +571,9 @@ namespace TeltaTia.ClusterManager
 
         #region Create Resource
         /// <summary>
-        /// The method is invoked on a ManagementClass built from Scope alone, so Domain, Username,
-        /// Password and Authentication are not applied to this call, unlike the queries. The new
-        /// resource is then read back by name and can be null if the lookup finds nothing.
+        /// The method is invoked on a ManagementClass in a scope connected as the queries are, with
+        /// Domain, Username, Password and Authentication. The new resource is then read back by name
+        /// and can be null if the lookup finds nothing.
         /// </summary>
         public ClusterResource CreateResource(string groupName, string resourceName, string resourceType, bool separateMonitor = false)
         {
@@ -587,7 +586,7 @@ namespace TeltaTia.ClusterManager
 
             try
             {
-                var clusterResource = new ManagementClass(Scope + ":MSCluster_Resource");
+                var clusterResource = new ManagementClass(GetScope(Scope, Domain, Machine, Username, Password, Authentication), new ManagementPath("MSCluster_Resource"), null);
                 using (var inParams = clusterResource.GetMethodParameters("CreateResource"))
                 {
                     inParams["Group"] = groupName;
@@ -815,9 +814,9 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var resources = new List<ClusterResource>();
 
-                // The resource name is inserted without escaping, so a name holding a quote or
-                // backslash changes the query.
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + resourceName + @"'""");
+                // The resource name is escaped as the group name above, so a name holding a quote or
+                // backslash does not change the query.
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject resourceToResource in col)
@@ -851,7 +850,7 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var resources = new List<string>();
 
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + resourceName + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject resourceToResource in col)
@@ -997,9 +996,9 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var nodes = new List<ClusterNode>();
 
-                // The name is inserted without escaping. Node names in PartComponent are not
-                // unescaped for backslashes, unlike the resource paths above.
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + resourceName + @"'""");
+                // The name is escaped as above. Node names in PartComponent are not unescaped for
+                // backslashes, unlike the resource paths above.
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject node in col)
@@ -1033,7 +1032,7 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var nodes = new List<string>();
 
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + resourceName + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject node in col)
@@ -1070,9 +1069,9 @@ namespace TeltaTia.ClusterManager
 
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 // The name is placed inside a double-quoted object path within a single-quoted WQL
-                // literal, so only backslashes are doubled. Example: R\1 is matched as
-                // MSCluster_Resource.Name="R\\1".
-                var queryObj = new ObjectQuery(string.Format("SELECT * FROM MSCluster_NodeToActiveResource where PartComponent='MSCluster_Resource.Name=\"{0}\"'", resourceName.Replace(@"\", @"\\")));
+                // literal: backslashes are doubled and both quote characters escaped. Example: R\1 is
+                // matched as MSCluster_Resource.Name="R\\1".
+                var queryObj = new ObjectQuery(string.Format("SELECT * FROM MSCluster_NodeToActiveResource where PartComponent='MSCluster_Resource.Name=\"{0}\"'", resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"")));
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var managementObjectCollection = GetManagementObjectCollection(searcher);
                 if (managementObjectCollection != null && managementObjectCollection.Count > 0)
@@ -1292,13 +1291,23 @@ namespace TeltaTia.ClusterManager
         /// <summary>
         /// The abort flag is read only between waits; each WaitForNextEvent gives up after the
         /// 1-second timeout, which throws and is swallowed. That keeps shutdown latency near one
-        /// second. Setup failures before the loop are not caught and end the thread.
+        /// second. A setup failure before the loop (machine unreachable, credentials refused) is
+        /// traced and ends the thread.
         /// </summary>
         void ThreadWatcherResourceStateChange()
         {
             var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-            var managementEventWatcher = GetEventResourceStateChange(managementScope);
+            ManagementEventWatcher managementEventWatcher;
+            try
+            {
+                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
+                managementEventWatcher = GetEventResourceStateChange(managementScope);
+            }
+            catch (Exception ex)
+            {
+                FileTraceListener.WriteLineException("Watching the resource state changes of the cluster failed: {0}", ex.Message);
+                return;
+            }
             while (!_abortThreadResourceStateChange)
             {
                 try
@@ -1307,15 +1316,22 @@ namespace TeltaTia.ClusterManager
                     // 1.
                     managementEventWatcher.Options = new EventWatcherOptions(null, timeOutWatcher, 1);
                     var baseEvent = new EventResourceStateChange(managementEventWatcher.WaitForNextEvent());
-                    // The handler runs on this watcher thread, and exceptions it throws are
-                    // swallowed by the catch below.
+                    // The handler runs on this watcher thread; exceptions it throws are traced by
+                    // the catch below.
                     if (m_OnResourceStateChange != null)
                         m_OnResourceStateChange(this, baseEvent);
 
                 }
-                catch
+                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
                 {
-                    // Ignore 
+                    // No event within timeOutWatcher: wait again.
+                }
+                catch (Exception ex)
+                {
+                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
+                    // do not spin.
+                    FileTraceListener.WriteLineException("Watching the resource state changes of the cluster failed: {0}", ex.Message);
+                    Thread.Sleep(timeOutWatcher);
                 }
             }
             // Reached only through the flag; an abort skips this cleanup.
@@ -1326,8 +1342,17 @@ namespace TeltaTia.ClusterManager
         void ThreadWatcherGroupStateChange()
         {
             var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-            var managementEventWatcher = GetEventGroupStateChange(managementScope);
+            ManagementEventWatcher managementEventWatcher;
+            try
+            {
+                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
+                managementEventWatcher = GetEventGroupStateChange(managementScope);
+            }
+            catch (Exception ex)
+            {
+                FileTraceListener.WriteLineException("Watching the group state changes of the cluster failed: {0}", ex.Message);
+                return;
+            }
             while (!_abortThreadGroupStateChange)
             {
                 try
@@ -1338,9 +1363,16 @@ namespace TeltaTia.ClusterManager
                         m_OnGroupStateChange(this, baseEvent);
 
                 }
-                catch
+                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
                 {
-                    // Ignore 
+                    // No event within timeOutWatcher: wait again.
+                }
+                catch (Exception ex)
+                {
+                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
+                    // do not spin.
+                    FileTraceListener.WriteLineException("Watching the group state changes of the cluster failed: {0}", ex.Message);
+                    Thread.Sleep(timeOutWatcher);
                 }
             }
             managementEventWatcher.Stop();
@@ -1350,8 +1382,17 @@ namespace TeltaTia.ClusterManager
         void ThreadWatcherObjectAdd()
         {
             var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-            var managementEventWatcher = GetEventClusterObjectAdd(managementScope);
+            ManagementEventWatcher managementEventWatcher;
+            try
+            {
+                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
+                managementEventWatcher = GetEventClusterObjectAdd(managementScope);
+            }
+            catch (Exception ex)
+            {
+                FileTraceListener.WriteLineException("Watching the added cluster objects of the cluster failed: {0}", ex.Message);
+                return;
+            }
             while (!_abortThreadObjectAdd)
             {
                 try
@@ -1362,9 +1403,16 @@ namespace TeltaTia.ClusterManager
                         m_OnClusterObjectAdd(this, baseEvent);
 
                 }
-                catch
+                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
                 {
-                    // Ignore 
+                    // No event within timeOutWatcher: wait again.
+                }
+                catch (Exception ex)
+                {
+                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
+                    // do not spin.
+                    FileTraceListener.WriteLineException("Watching the added cluster objects of the cluster failed: {0}", ex.Message);
+                    Thread.Sleep(timeOutWatcher);
                 }
             }
             managementEventWatcher.Stop();
@@ -1374,8 +1422,17 @@ namespace TeltaTia.ClusterManager
         void ThreadWatcherObjectRemove()
         {
             var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-            var managementEventWatcher = GetEventClusterObjectRemove(managementScope);
+            ManagementEventWatcher managementEventWatcher;
+            try
+            {
+                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
+                managementEventWatcher = GetEventClusterObjectRemove(managementScope);
+            }
+            catch (Exception ex)
+            {
+                FileTraceListener.WriteLineException("Watching the removed cluster objects of the cluster failed: {0}", ex.Message);
+                return;
+            }
             while (!_abortThreadObjectRemove)
             {
                 try
@@ -1385,9 +1442,16 @@ namespace TeltaTia.ClusterManager
                     if (m_OnClusterObjectRemove != null)
                         m_OnClusterObjectRemove(this, baseEvent);
                 }
-                catch
+                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
                 {
-                    // Ignore 
+                    // No event within timeOutWatcher: wait again.
+                }
+                catch (Exception ex)
+                {
+                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
+                    // do not spin.
+                    FileTraceListener.WriteLineException("Watching the removed cluster objects of the cluster failed: {0}", ex.Message);
+                    Thread.Sleep(timeOutWatcher);
                 }
             }
             managementEventWatcher.Stop();
@@ -1447,13 +1511,15 @@ namespace TeltaTia.ClusterManager
             managementScope.Path = new ManagementPath(managementScope.Path.ToString().Replace(@"root\MSCluster", @"root\CIMV2"));
             managementScope.Connect();
             var queryObj = new ObjectQuery("select * from Win32_OperatingSystem");
-            var searcher = new ManagementObjectSearcher(managementScope, queryObj);
-            var managementObjectCollection = searcher.Get();
             ManagementObject current = null;
-            foreach (ManagementObject mObject in managementObjectCollection)
+            using (var searcher = new ManagementObjectSearcher(managementScope, queryObj))
+            using (var managementObjectCollection = searcher.Get())
             {
-                current = mObject;
-                break;
+                foreach (ManagementObject mObject in managementObjectCollection)
+                {
+                    current = mObject;
+                    break;
+                }
             }
             var operationSystem = WindowsOperationSystem.Unknown;
             if (current != null)
@@ -1519,19 +1585,22 @@ namespace TeltaTia.ClusterManager
         }
 
         /// <summary>
-        /// Copies the results into a list so callers can index them and read Count more than once.
-        /// Reading collection.Count enumerates the results, and the foreach then enumerates them
-        /// again.
+        /// Copies the results into a list so callers can index them and read Count more than once,
+        /// then disposes the searcher and the collection. Reading collection.Count enumerates the
+        /// results, and the foreach then enumerates them again.
         /// </summary>
         internal static List<ManagementObject> GetManagementObjectCollection(ManagementObjectSearcher searcher)
         {
-            ManagementObjectCollection collection = searcher.Get();
-            var searchResultsCollection = new List<ManagementObject>(collection.Count);
-            foreach (ManagementObject num in collection)
+            using (searcher)
+            using (ManagementObjectCollection collection = searcher.Get())
             {
-                searchResultsCollection.Add(num);
+                var searchResultsCollection = new List<ManagementObject>(collection.Count);
+                foreach (ManagementObject num in collection)
+                {
+                    searchResultsCollection.Add(num);
+                }
+                return searchResultsCollection;
             }
-            return searchResultsCollection;
         }
 
         /// <summary>
