@@ -43,7 +43,7 @@ namespace TeltaTia.Tests
                 Assert.False(panel.Enabled);
                 Assert.Same(form, progress.Parent);
                 Assert.Equal(0, form.Controls.GetChildIndex(progress));
-                Assert.Equal(new Size(280, 60), progress.Size);
+                Assert.Equal(new Rectangle(20, 20, 280, 60), progress.Bounds);
 
                 progress.SetTextInRow2("Detail");
                 progress.ShowProgress(0, 10);
@@ -95,6 +95,56 @@ namespace TeltaTia.Tests
         }
 
         [Fact]
+        public void ControlAnimatorSlidesSidewaysAndSlidesBackInWhenAskedDuringTheSlideOut()
+        {
+            OnForm(owner =>
+            {
+                Rectangle bounds = new Rectangle(100, 100, 200, 60);
+                using (Form slider = new Form { FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, ShowInTaskbar = false })
+                using (ControlAnimator animator = new ControlAnimator(slider, owner, bounds, AnimateDirection.HorzRightToLeft, 300))
+                {
+                    animator.Animate();
+                    Assert.True(slider.Visible);
+                    Assert.Equal(new[] { bounds.Top, bounds.Height, bounds.Right }, new[] { slider.Top, slider.Height, slider.Right });
+                    // Mono's 2 pixels at least, and the last step of 2 that the slide overshoots by.
+                    Assert.InRange(slider.Width, bounds.Width, bounds.Width + 4);
+
+                    // Asked again while it slides out, it slides back in and stays until the next interval.
+                    bool asked = false;
+                    slider.Resize += (s, e) =>
+                    {
+                        if (!asked && slider.Width < bounds.Width / 2)
+                        {
+                            asked = true;
+                            slider.BeginInvoke(new Action(animator.Animate));
+                        }
+                    };
+                    Assert.True(UiThread.WaitFor(() => asked, 10000));
+                    UiThread.Pump(150);
+                    Assert.True(slider.Visible);
+                    Assert.InRange(slider.Width, bounds.Width, bounds.Width + 4);
+                    Assert.True(UiThread.WaitFor(() => !slider.Visible, 10000));
+                }
+            });
+        }
+
+        [Fact]
+        public void ControlAnimatorLeavesAFormClosedBeforeItsInterval()
+        {
+            OnForm(owner =>
+            {
+                Form slider = new Form { FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, ShowInTaskbar = false };
+                using (ControlAnimator animator = new ControlAnimator(slider, owner, new Rectangle(100, 100, 200, 60), AnimateDirection.VertDownToUp, 200))
+                {
+                    animator.Animate();
+                    slider.Close();
+                    Assert.True(slider.IsDisposed);
+                    UiThread.Pump(600);
+                }
+            });
+        }
+
+        [Fact]
         public void EncryptedTextBoxMasksThePasswordAndGivesItBack()
         {
             OnForm(form =>
@@ -106,6 +156,11 @@ namespace TeltaTia.Tests
                 Assert.Equal("Data Source=db;User ID=sa;Password=secret;Pooling=false", box.OriginalText);
 
                 box.Text = "Server=db;password=\"a;b\"";
+                Assert.Equal("Server=db;password=●●●●●", box.Text);
+                Assert.Equal("Server=db;password=\"a;b\"", box.OriginalText);
+
+                // A new window for the box keeps its text.
+                typeof(Control).GetMethod("RecreateHandle", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, null);
                 Assert.Equal("Server=db;password=●●●●●", box.Text);
                 Assert.Equal("Server=db;password=\"a;b\"", box.OriginalText);
             });
@@ -163,6 +218,12 @@ namespace TeltaTia.Tests
                 sample.HostAlias = "db";
                 grid.FilterTextBox.Text = "host";
                 Assert.Equal("HostAlias", shown());
+
+                // Cleared, the grid shows no object at all.
+                grid.SelectedObject = null;
+                Assert.Null(((PropertyGrid)grid).SelectedObject);
+                Assert.Null(grid.SelectedGridItem);
+                onToolbar();
             });
         }
 
@@ -238,7 +299,11 @@ namespace TeltaTia.Tests
         {
             OnForm(form =>
             {
-                ToggleButton button = Add(form, new ToggleButton { Text = "Lock" });
+                ToggleButton button = Add(form, new ToggleButton { Text = "Lock", ImageList = new ImageList() });
+                button.ImageList.Images.AddRange(new Image[] { new Bitmap(16, 16), new Bitmap(16, 16) });
+                button.Appearance.ImageIndex = 0;
+                button.CheckedAppearance.ImageIndex = 1;
+                Assert.Equal(0, button.ImageIndex);
                 button.Appearance.BackColor = Color.White;
                 Assert.Equal(Color.White, button.BackColor);
                 button.CheckedAppearance.BorderSize = 3;
@@ -252,10 +317,12 @@ namespace TeltaTia.Tests
                 Assert.Equal(Color.DarkGray, button.BackColor);
                 Assert.Equal(3, button.FlatAppearance.BorderSize);
                 Assert.Equal(Color.Gray, button.FlatAppearance.BorderColor);
+                Assert.Equal(1, button.ImageIndex);
 
                 button.PerformClick();
                 Assert.False(button.Checked);
                 Assert.Equal(Color.White, button.BackColor);
+                Assert.Equal(0, button.ImageIndex);
                 Assert.Equal(0, button.FlatAppearance.BorderSize);
                 Assert.Equal(2, changes);
 
@@ -292,6 +359,13 @@ namespace TeltaTia.Tests
                 other.Focus();
                 Assert.True(UiThread.WaitFor(() => plain.Text == "Search", 2000));
                 Assert.Equal("", box.Text);
+
+                // Text set before the box has a window, as a form's constructor sets it.
+                TextBoxWatermark preset = new TextBoxWatermark { TextWatermark = "Search", Text = "abc", Top = 80 };
+                Assert.Equal("abc", preset.Text);
+                Add(form, preset);
+                Assert.Equal("abc", ((TextBox)preset).Text);
+                Assert.Equal(preset.ForeColorNormal, preset.ForeColor);
             });
         }
 

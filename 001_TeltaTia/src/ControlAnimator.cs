@@ -221,17 +221,21 @@ namespace TeltaTia
                 // The bound is inclusive, so 150 steps run 151 iterations.
                 for (int i = 0; i <= numSteps; i++)
                 {
-                    // Only this case changes the geometry inside the loop. The top is recomputed
-                    // from the truncated height so the bottom edge stays on _bounds.Bottom.
-                    if (sizeDir == AnimateDirection.VertDownToUp)
-                    {
+                    // Each axis named in _direction grows (or shrinks) by its step. The edge the
+                    // slide starts from stays on _bounds: the top is recomputed from the truncated
+                    // height so the bottom edge stays on _bounds.Bottom, and likewise the left edge
+                    // for a right-to-left slide.
+                    if ((_direction & AnimateDirection.HorzMask) != 0)
+                        aniWidth = aniWidth + (forward ? widthStep : -widthStep);
+                    if (sizeDir != 0)
                         aniHeight = aniHeight + (forward ? heightStep : -heightStep);
-                        aniTop = _bounds.Bottom - (int)aniHeight;
-                    }
+                    aniLeft = (_direction & AnimateDirection.HorzMask) == AnimateDirection.HorzRightToLeft ? _bounds.Right - (int)aniWidth : _bounds.Left;
+                    aniTop = sizeDir == AnimateDirection.VertDownToUp ? _bounds.Bottom - (int)aniHeight : _bounds.Top;
 
                     // The flag is checked both before and after DoEvents, because a call to
-                    // Animate made during DoEvents sets it.
-                    if (_stopAnimatingBackward )
+                    // Animate made during DoEvents sets it. Only the backward slide stops on it;
+                    // the forward pass that call starts runs to its end.
+                    if (_stopAnimatingBackward && !forward)
                     {
                         _stopAnimatingBackward = false;
                         return;
@@ -247,7 +251,7 @@ namespace TeltaTia
                     // while the animation is going.
                     Application.DoEvents();
 
-                    if (_stopAnimatingBackward )
+                    if (_stopAnimatingBackward && !forward)
                     {
                         _stopAnimatingBackward = false;
                         return;
@@ -307,8 +311,9 @@ namespace TeltaTia
             }
             finally
             {
-                // The form is hidden after the backward slide returns, even if it threw.
-                if (_target != null && _target.Handle != IntPtr.Zero)
+                // The form is hidden after the backward slide returns, even if it threw, unless a
+                // forward pass started during the slide has shown it again.
+                if (_target != null && _target.IsHandleCreated && _status != (AnimateStatus.AnimatingNone | AnimateStatus.AnimatedForward))
                 {
                     _target.Hide();
                 }

@@ -39,7 +39,8 @@ namespace TeltaTia
         /// the password and sspi handling. So all the text values is stored in
         /// this variable. This variable is initialized to string.Empty.
         /// When the window of the parent form is created then this value is 
-        /// updated to the text property of the textbox.
+        /// updated to the text property of the textbox, and set to null until
+        /// text is set again while there is no window.
         /// </summary>
         private string textBeforeHandle;
 
@@ -281,6 +282,7 @@ namespace TeltaTia
 
             QuickPasswordDialog dlg = new QuickPasswordDialog(this.realPassword);
 
+            using (dlg)
             using (CenterDialog wait = new CenterDialog(this.FindForm()))
             {
                 if (insertZerolzeRealPasswrod)
@@ -441,8 +443,12 @@ namespace TeltaTia
         {
             base.OnHandleCreated(e);
             // Goes through the Text setter, so the stored text is masked now that the handle
-            // exists.
-            this.Text = this.textBeforeHandle;
+            // exists. It is applied once: a re-created handle keeps the current text.
+            if (this.textBeforeHandle != null)
+            {
+                this.Text = this.textBeforeHandle;
+                this.textBeforeHandle = null;
+            }
         }
 
         #endregion

@@ -301,10 +301,11 @@ namespace TeltaTia {
 
         /// <summary>
         /// Mono's grid clears and rebuilds its toolbar each time an object is selected, dropping
-        /// the filter items; they are put back (the filter box keeps its text and focus).
+        /// the filter items; they are put back (the filter box keeps its text and focus). A null
+        /// target clears the grid rather than showing an empty wrapper.
         /// </summary>
         private void SelectWrapper() {
-            base.SelectedObject = _WrapperSelectedObject;
+            base.SelectedObject = _WrapperSelectedObject.OriginalSelectedObject == null ? null : _WrapperSelectedObject;
             if (_ToolStrip != null && !_ToolStrip.Items.Contains(FilterTextBox)) {
                 _ToolStrip.Items.AddRange(new ToolStripItem[] { _FilterSeparator, FilterTextBox, FilterClearButton, FilterNonDefaultValuesButton });
             }

@@ -361,9 +361,15 @@ namespace TeltaTia
                 return;
 
             // Location is relative to the overlay's container; e.g. a 400x200 parent and a 380x95
-            // form give (10, 52).
+            // form give (10, 52). A covered control that is not that container is a sibling of
+            // the overlay, so its own Left and Top are added.
             int left = (parent.Width - this.Width) / 2;
             int top = (parent.Height - this.Height) / 2;
+            if (parent != this.Parent)
+            {
+                left += parent.Left;
+                top += parent.Top;
+            }
             this.Location = new Point(left, top);
 
         }
@@ -416,8 +422,9 @@ namespace TeltaTia
                 this.ctrlMessageLabelRow2.Text = string.Empty;
                 this.ctrlMessageLabelRow2.Visible = false;
 
-                // Minimum and Value both become 0; Maximum keeps its previous value.
-                this.ctrlProgressBar.Minimum = this.ctrlProgressBar.Value = 0;
+                // Minimum and Value both become 0, Minimum first so that Value may go below the
+                // old Minimum; Maximum keeps its previous value.
+                this.ctrlProgressBar.Value = this.ctrlProgressBar.Minimum = 0;
                 this.ctrlProgressBar.Visible = false;
 
                 this.btnCancel.Visible = false;

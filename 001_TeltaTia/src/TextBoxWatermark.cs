@@ -16,7 +16,8 @@ namespace TeltaTia
 
         public TextBoxWatermark()
         {
-            
+            // A new box starts with its watermark shown.
+            ForeColor = this.ForeColorWatermark;
         }
 
         private bool IsWatermark
@@ -112,10 +113,6 @@ namespace TeltaTia
             }
             set
             {
-                // Text assigned before the handle exists is discarded.
-                if (!this.IsHandleCreated)
-                    return;
-
                 // An empty value while unfocused shows the hint. A focused box never shows the
                 // hint, even when empty.
                 IsWatermark = !this.Focused && string.IsNullOrEmpty(value);

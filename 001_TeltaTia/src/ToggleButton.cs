@@ -282,7 +282,9 @@ namespace TeltaTia
             ToggleButtonAppearance tba = CurrentAppearance;
             Image = tba.Image;
             ImageIndex = tba.ImageIndex;
-            ImageKey = tba.ImageKey;
+            // Setting a key resets the index, so the key is set only when no index is used.
+            if (tba.ImageIndex < 0)
+                ImageKey = tba.ImageKey;
             BackColor = tba.BackColor;
             FlatAppearance.BorderColor = tba.BorderColor;
             FlatAppearance.BorderSize = tba.BorderSize;
