@@ -349,9 +349,7 @@ namespace TeltaTia {
             }
 
             public object GetEditor(Type editorBaseType) {
-                // Unlike the other members, the editor is looked up on the wrapper itself rather
-                // than on OriginalSelectedObject.
-                return TypeDescriptor.GetEditor(this, editorBaseType, true);
+                return TypeDescriptor.GetEditor(OriginalSelectedObject, editorBaseType, true);
             }
 
             public EventDescriptorCollection GetEvents(Attribute[] attributes) {

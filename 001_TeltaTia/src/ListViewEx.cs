@@ -117,7 +117,6 @@ namespace TeltaTia
         {
             // The arrow is cleared from the old sort column before the new one is chosen.
             this.Columns[currentSortByColumn].ImageIndex = -1;
-            this.Columns[currentSortByColumn].TextAlign = HorizontalAlignment.Left;
             if (e.Column != currentSortByColumn)
             {
                 currentSortByColumn = e.Column;

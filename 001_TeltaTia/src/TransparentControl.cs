@@ -47,6 +47,13 @@ namespace TeltaTia
         {
             try
             {
+            // A control covered before is no longer followed.
+            if (_control != null)
+            {
+                _control.LocationChanged -= new EventHandler(control_LocationChanged);
+                _control.Resize -= new EventHandler(control_Resize);
+                _control.DockChanged -= new EventHandler(control_DockChanged);
+            }
             _control = control;
 
             Location = _control.Location;

@@ -18,7 +18,7 @@ namespace TeltaTia
         /// Initializes a new instance of the UITraceListener class.
         /// </summary>
         /// <param name="outputControl">RichTextBox to which traces will be outputed.</param>
-        public UITraceListener(System.Windows.Forms.RichTextBox outputControl)
+        public UITraceListener(System.Windows.Forms.RichTextBox outputControl) : base(_listenerName)
         {
             _outputControl = outputControl;
             TraceListener listener = Trace.Listeners[_listenerName];
@@ -64,14 +64,16 @@ namespace TeltaTia
         /// <param name="message"></param>
         public override void Write(string message)
         {
-            if (message.StartsWith("ExceptionHandler:", StringComparison.OrdinalIgnoreCase))
+            if (message != null && message.StartsWith("ExceptionHandler:", StringComparison.OrdinalIgnoreCase))
             {
                 return;
             }
 
+            // Indented only at the start of a line.
             if (NeedIndent)
             {
                 message = string.Format("{0}{1}", new string(' ', IndentLevel * IndentSize), message);
+                NeedIndent = false;
             }
 
             UpdateOutputControl(message);
@@ -83,7 +85,7 @@ namespace TeltaTia
         /// <param name="message"></param>
         public override void WriteLine(string message)
         {
-            if (message.StartsWith("ExceptionHandler:", System.StringComparison.OrdinalIgnoreCase))
+            if (message != null && message.StartsWith("ExceptionHandler:", System.StringComparison.OrdinalIgnoreCase))
             {
                 return;
             }
@@ -94,6 +96,7 @@ namespace TeltaTia
             }
 
             UpdateOutputControl(string.Format("{0}{1}", message, Environment.NewLine));
+            NeedIndent = true;
         }
 
         /// <summary>
