@@ -126,7 +126,13 @@ namespace TeltaTia
                     }
                 }
                 if (PrevSelectedRow != null)
+                {
+                    // With MultiSelect on, selecting the enabled row leaves the disabled one
+                    // selected too, so it is deselected afterwards.
+                    DataGridViewRow disabledRow = SelectedRow;
                     PrevSelectedRow.Selected = true;
+                    disabledRow.Selected = false;
+                }
             }
             else
                 PrevSelectedRow = SelectedRow;
