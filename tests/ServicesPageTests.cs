@@ -176,6 +176,24 @@ namespace TeltaTia.Tests
         }
 
         [Fact]
+        public void PageForOneServiceKeepsListingOnlyItsServiceAfterARefresh()
+        {
+            OnPage((form, page) =>
+            {
+                using (ServicesUserControl single = new ServicesUserControl(form, form.ServiceItems[1]))
+                {
+                    form.Controls.Add(single);
+                    single.BringToFront();
+                    Assert.True(UiThread.WaitFor(() => Column(single, "Instance").Length == 1));
+                    Click(single, "btnRefresh");
+                    Assert.True(UiThread.WaitFor(() => ProgressHidden(form)));
+                    UiThread.Pump(300);
+                    Assert.Equal(new[] { Environment.MachineName + "\\INST1" }, Column(single, "Instance"));
+                }
+            });
+        }
+
+        [Fact]
         public void AllServicesAreInstalledStartedStoppedRestartedRefreshedAndUninstalled()
         {
             OnPage((form, page) =>
@@ -190,16 +208,18 @@ namespace TeltaTia.Tests
 
                 // Declining the questions leaves the services alone and the page following them.
                 using (Dialogs dialogs = new Dialogs(Dialogs.Click("No"), Dialogs.Click("No")))
+                using (ServiceController controller = new ServiceController(form.ServiceItems[1].ServiceName, Environment.MachineName))
                 {
                     Click(page, "btnRestartAll");
+                    controller.Stop();
+                    WaitForStates(form, page, "Running", "Stopped");
                     Click(page, "btnUninstallAll");
+                    controller.Start();
+                    WaitForStates(form, page, "Running", "Running");
                     Assert.Equal(2, dialogs.Shown.Count);
                     Assert.StartsWith("Stop all services: You are about to stop all", dialogs.Shown[0]);
                     Assert.StartsWith("Uninstall all services: You are about to uninstall all", dialogs.Shown[1]);
                 }
-                using (ServiceController controller = new ServiceController(form.ServiceItems[1].ServiceName, Environment.MachineName))
-                    controller.Stop();
-                WaitForStates(form, page, "Running", "Stopped");
 
                 using (new Dialogs(Dialogs.Click("Yes")))
                     Click(page, "btnStopAll");

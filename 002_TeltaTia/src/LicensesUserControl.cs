@@ -579,7 +579,9 @@ namespace TeltaTia
             // added or removed here.
             List<ServiceItem> foreignServiceItems = MainForm.ServiceItems.FindAll(x => x != ServiceItem);
             BindingObservableList<ServiceItem> binding = _dataSource.DataSource;
-            if (MainForm.UserSettings.ShowAllServices)
+            // As in Load: the list of all services follows the filter, a single item's list keeps
+            // only that item.
+            if (ServiceItem == null)
             {
                 foreach (ServiceItem serviceItem in foreignServiceItems)
                 {
@@ -594,10 +596,7 @@ namespace TeltaTia
                         binding.Remove(serviceItem);
                     }
                 }
-                // This branch returns early, so the selection fix-up below runs only after foreign
-                // rows were removed.
                 ServiceItems.Sort(ServiceItemsList.ComparisonByFullName);
-                return;
             }
             else 
             { 

@@ -733,7 +733,7 @@ namespace TeltaTia
             BindingObservableList<ServiceItem> dataSource = _dataSource.DataSource;
             // Adds and removes with the same filter as the initial load, so eligibility changes
             // reported by a reload appear without reopening the control.
-            if (ServiceItem == null || MainForm.UserSettings.ShowAllServices)
+            if (ServiceItem == null)
             {
                 foreach (ServiceItem item in allServiceItems)
                 {
@@ -755,18 +755,18 @@ namespace TeltaTia
             }
             else
             {
-                // In single-service mode, when not showing all services, every other item is
-                // dropped, leaving only the control's own item.
+                // In single-service mode every other item is dropped, also when all services are
+                // reloaded, leaving only the control's own item.
                 foreach (ServiceItem item in allServiceItems)
                 {
                     dataSource.Remove(item);
                 }
-                // Removing rows can leave the current row unselected; reselecting it keeps the
-                // selection-driven details in step.
-                if (grdServices.CurrentRow != null && !grdServices.CurrentRow.Selected)
-                {
-                    grdServices.CurrentRow.Selected = true;
-                }
+            }
+            // Removing rows can leave the current row unselected; reselecting it keeps the
+            // selection-driven details in step.
+            if (grdServices.CurrentRow != null && !grdServices.CurrentRow.Selected)
+            {
+                grdServices.CurrentRow.Selected = true;
             }
             // Keeps ServiceItems ordered by full name after items have been added or removed.
             ServiceItems.Sort(ServiceItemsList.ComparisonByFullName);
