@@ -279,8 +279,9 @@ namespace TeltaTia.Tests
         }
 
         /// <summary>
-        /// Mono's WebBrowser never navigates and its Url stays null, so the preview stays blank and
-        /// Open in Notepad and Open Folder, which read it, start nothing here.
+        /// Mono's WebBrowser never navigates and its Url stays null, so the preview stays blank, Open
+        /// in Notepad has no file to show and Open Folder, with no file previewed, opens the
+        /// license folder.
         /// </summary>
         [Fact]
         public void SelectingARowWritesTheLicenseFileThePreviewShows()
@@ -298,8 +299,8 @@ namespace TeltaTia.Tests
             string licenseFile = Path.Combine(LicensesUserControl.LicenseFolderPath, Machine + "#INST1_" + Machine.ToUpper() + "_License.xml");
             Assert.Equal(License(Machine + "\\INST1", product: "OtherProduct"), File.ReadAllText(licenseFile));
             Assert.Contains("There is no file to show.", shown[0]);
-            Thread.Sleep(500);
-            Assert.False(File.Exists(log));
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(log) && File.ReadAllText(log).EndsWith("\n"), 5000));
+            Assert.Equal(new[] { "explorer " + LicensesUserControl.LicenseFolderPath }, File.ReadAllLines(log));
         }
     }
 }

@@ -197,18 +197,17 @@ namespace TeltaTia
                 // license expiry, and it stays blank if both are empty.
                 if (serviceItem.LicenseType == "Trial")
                 {
-                    row.Cells["SupportExpDate"].Value = "Trial Support";
+                    e.Value = "Trial Support";
                 }
                 else if (!string.IsNullOrEmpty(serviceItem.LicenseExpDate))
                 {
-                    row.Cells["SupportExpDate"].Value = serviceItem.LicenseExpDate;
+                    e.Value = serviceItem.LicenseExpDate;
                 }
             }
-            // The check reads the cell value, not the property, so once "Perpetual" is set the
-            // cell is no longer empty.
-            if (grdServices.Columns[e.ColumnIndex].Name == "LicenseExpDate" && EnumExtensions.HasFlag(serviceItem.LicenseStatus, LicenseStatusEnum.Valid) && string.IsNullOrEmpty((string)row.Cells["LicenseExpDate"].Value))
+            // Only the shown text changes: the item's own dates stay as they are.
+            if (grdServices.Columns[e.ColumnIndex].Name == "LicenseExpDate" && EnumExtensions.HasFlag(serviceItem.LicenseStatus, LicenseStatusEnum.Valid) && string.IsNullOrEmpty((string)e.Value))
             {
-                row.Cells["LicenseExpDate"].Value = "Perpetual";
+                e.Value = "Perpetual";
             }
         }
 
@@ -357,6 +356,7 @@ namespace TeltaTia
             form.LicenseFolderPath = LicenseFolderPath;
             form.AssemblyPublicKey = MainForm.assemblyPublicKey;
             DialogResult dlgRes;
+            using (form)
             using (CenterDialog cd = new CenterDialog(FindForm()))
             {
                 dlgRes = form.ShowDialog(FindForm());
@@ -433,9 +433,22 @@ namespace TeltaTia
             openFileDialog.AddExtension = true;
             openFileDialog.DefaultExt = "xml";
             openFileDialog.Filter = "Xml Files|*.xml|All Files|*.*";
+            using (openFileDialog)
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                string licenseText = File.ReadAllText(openFileDialog.FileName);
+                string licenseText;
+                try
+                {
+                    licenseText = File.ReadAllText(openFileDialog.FileName);
+                }
+                catch (Exception ex)
+                {
+                    using (new CenterDialog(FindForm()))
+                    {
+                        MessageBox.Show(ex.Message, "Import License", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
+                    return;
+                }
                 // The whole file content is passed on; ApplyLicense validates it and reports
                 // problems.
                 ApplyLicense(licenseText, serviceItem);
@@ -472,6 +485,7 @@ namespace TeltaTia
             saveFileDialog.DefaultExt = "xml";
             saveFileDialog.FileName = fileName1;
             saveFileDialog.Filter = "Xml Files|*.xml|All Files|*.*";
+            using (saveFileDialog)
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
                 try
@@ -495,6 +509,7 @@ namespace TeltaTia
                 return;
             PasteLicenseDialog form = new PasteLicenseDialog();
             DialogResult dlgRes;
+            using (form)
             using (CenterDialog cd = new CenterDialog(FindForm()))
             {
                 dlgRes = form.ShowDialog(FindForm());
@@ -535,7 +550,8 @@ namespace TeltaTia
         {
             try
             {
-                string licenseFilePath = webBrowser.Url.LocalPath;
+                // Before any navigation Url is null: no file is previewed, as with about:blank.
+                string licenseFilePath = webBrowser.Url == null ? string.Empty : webBrowser.Url.LocalPath;
                 if (File.Exists(licenseFilePath))
                 {
                     // "/select," opens the folder with the file highlighted, and the quotes keep
@@ -549,8 +565,12 @@ namespace TeltaTia
                     Process.Start("explorer", licenseFilePath);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                using (new CenterDialog(FindForm()))
+                {
+                    MessageBox.Show(ex.Message, "Open Folder", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
         }
 
