@@ -804,19 +804,21 @@ namespace TeltaTia
                         {
                             return;
                         }
-                        LogOnUserForm logOnUserForm = new LogOnUserForm(MainForm.ServiceUsername, MainForm.ServicePassword);
-                        if (shouldResumeTimer = (logOnUserForm.ShowDialog(this) != DialogResult.OK))
+                        using (LogOnUserForm logOnUserForm = new LogOnUserForm(MainForm.ServiceUsername, MainForm.ServicePassword))
                         {
-                            return;
+                            if (shouldResumeTimer = (logOnUserForm.ShowDialog(this) != DialogResult.OK))
+                            {
+                                return;
+                            }
+                            // The entered credentials are kept on MainForm for later installs as
+                            // well as on this item.
+                            MainForm.ServiceAccount = ServiceAccount.User;
+                            MainForm.ServiceUsername = logOnUserForm.Username;
+                            MainForm.ServicePassword = logOnUserForm.Password;
+                            serviceItem.ServiceLogonAccount = MainForm.ServiceAccount.ToString();
+                            serviceItem.ServiceLogonUsername = logOnUserForm.Username;
+                            serviceItem.ServiceLogonPassword = logOnUserForm.Password;
                         }
-                        // The entered credentials are kept on MainForm for later installs as well
-                        // as on this item.
-                        MainForm.ServiceAccount = ServiceAccount.User;
-                        MainForm.ServiceUsername = logOnUserForm.Username;
-                        MainForm.ServicePassword = logOnUserForm.Password;
-                        serviceItem.ServiceLogonAccount = MainForm.ServiceAccount.ToString();
-                        serviceItem.ServiceLogonUsername = logOnUserForm.Username;
-                        serviceItem.ServiceLogonPassword = logOnUserForm.Password;
                     }
                 }
                 finally
@@ -894,14 +896,16 @@ namespace TeltaTia
                         {
                             return;
                         }
-                        LogOnUserForm logOnUserForm = new LogOnUserForm(MainForm.ServiceUsername, MainForm.ServicePassword);
-                        if (shouldResumeTimer = (logOnUserForm.ShowDialog(this) != DialogResult.OK))
+                        using (LogOnUserForm logOnUserForm = new LogOnUserForm(MainForm.ServiceUsername, MainForm.ServicePassword))
                         {
-                            return;
+                            if (shouldResumeTimer = (logOnUserForm.ShowDialog(this) != DialogResult.OK))
+                            {
+                                return;
+                            }
+                            MainForm.ServiceAccount = ServiceAccount.User;
+                            MainForm.ServiceUsername = logOnUserForm.Username;
+                            MainForm.ServicePassword = logOnUserForm.Password;
                         }
-                        MainForm.ServiceAccount = ServiceAccount.User;
-                        MainForm.ServiceUsername = logOnUserForm.Username;
-                        MainForm.ServicePassword = logOnUserForm.Password;
                     }
                     finally
                     {
@@ -1188,7 +1192,12 @@ namespace TeltaTia
                     else
                     {
                         FileTraceListener.WriteLineInfo("Starting the service in standalone mode.");
-                        serviceController.Start();
+                        // As for a resource, a service already running or starting is left as it is.
+                        if (serviceController.Status != ServiceControllerStatus.Running &&
+                            serviceController.Status != ServiceControllerStatus.StartPending)
+                        {
+                            serviceController.Start();
+                        }
                     }
 
                     // WaitForStatus is given no timeout, so this blocks until the service reports
@@ -1200,8 +1209,11 @@ namespace TeltaTia
                 if (MainForm.CheckServicesTimerThread != null)
                     MainForm.CheckServicesTimerThread.RestartTimer();
             }
-            catch
+            catch (Exception e)
             {
+                // Start All passes every listed service; one not installed is passed over.
+                if (serviceItem.IsInstalled)
+                    MainForm.ExceptionHandler(null, e);
             }
         }
 
@@ -1302,7 +1314,8 @@ namespace TeltaTia
                             }
                         }
                     }
-                    else
+                    else if (serviceController.Status != ServiceControllerStatus.Stopped &&
+                             serviceController.Status != ServiceControllerStatus.StopPending)
                     {
                         serviceController.Stop();
                     }
@@ -1315,8 +1328,11 @@ namespace TeltaTia
                 if (MainForm.CheckServicesTimerThread != null)
                     MainForm.CheckServicesTimerThread.RestartTimer();
             }
-            catch
+            catch (Exception e)
             {
+                // Stop All passes every listed service; one not installed is passed over.
+                if (serviceItem.IsInstalled)
+                    MainForm.ExceptionHandler(null, e);
             }
         }
 
