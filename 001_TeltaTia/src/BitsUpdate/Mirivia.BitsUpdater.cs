@@ -242,8 +242,7 @@ namespace TeltaTia.BitsUpdate
                                 return;
 
                             case BG_JOB_STATE.BG_JOB_STATE_ERROR:
-                                job.Complete();
-                                _updateStatus.BitsJobId = Guid.Empty;
+                                // The error is read while the job still exists; Complete ends it.
                                 IBackgroundCopyError m;
                                 job.GetError(out m);
                                 if (m != null)
@@ -255,6 +254,8 @@ namespace TeltaTia.BitsUpdate
                                     m.GetErrorDescription(Convert.ToUInt32(Thread.CurrentThread.CurrentUICulture.LCID), out description);
                                     OnUpdateDownloadError(new UpdateErrorEventArgs() { Code = code, Description = description });
                                 }
+                                job.Complete();
+                                _updateStatus.BitsJobId = Guid.Empty;
                                 break;
 
                             case BG_JOB_STATE.BG_JOB_STATE_TRANSFERRED:
@@ -418,6 +419,10 @@ namespace TeltaTia.BitsUpdate
             {
                 _updateManifest = null;
                 OnUpdateDownloadError(new UpdateErrorEventArgs() { Description = GetFullExceptionMessage(ex) });
+            }
+            finally
+            {
+                ((WebClient)sender).Dispose();
             }
         }
 
