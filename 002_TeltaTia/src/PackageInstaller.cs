@@ -58,11 +58,12 @@ namespace TeltaTia
                 if ((this.Context != null) && (this.Context.Parameters != null) && this.Context.Parameters.ContainsKey("TargetDir")) {
                     targetDir = this.Context.Parameters["TargetDir"];
                 }
-                // Each CreateSubKey opens the key if it already exists, so a reinstall overwrites
+                // CreateSubKey opens the key if it already exists, so a reinstall overwrites
                 // TargetDir rather than failing.
-                Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE").CreateSubKey("Enterprise Software Solutions").CreateSubKey("SQL Data Collection Service");
-                rk.SetValue("TargetDir", targetDir, Microsoft.Win32.RegistryValueKind.String);
-                rk.Close();
+                using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Enterprise Software Solutions\SQL Data Collection Service"))
+                {
+                    rk.SetValue("TargetDir", targetDir, Microsoft.Win32.RegistryValueKind.String);
+                }
             }
             catch { 
             }
