@@ -196,7 +196,7 @@ namespace TeltaTia
 					var appExe = Path.Combine(MainForm.InstallFolder, "SQLDataCollectionServiceAdmin.exe");
 
 					var processId = Process.GetCurrentProcess().Id;
-					var commandLine = string.Format("/ui:no /action:selfupdate /waitfor:{0} /logfile:{1}", processId, MainForm.fileTraceListener.LogFileName);
+					var commandLine = string.Format("/ui:no /action:selfupdate /waitfor:{0} /logfile:\"{1}\"", processId, MainForm.fileTraceListener.LogFileName);
 					Process.Start(appExe, commandLine);
 
 					FileTraceListener.WriteLineInfo("UpdateDownloaded: SQLDataCollectionAdmin.exe has been started with following command line parameters: " + commandLine);
