@@ -733,7 +733,7 @@ namespace TeltaTia
             BindingObservableList<ServiceItem> dataSource = _dataSource.DataSource;
             // Adds and removes with the same filter as the initial load, so eligibility changes
             // reported by a reload appear without reopening the control.
-            if (ServiceItem == null || MainForm.UserSettings.ShowAllServices)
+            if (ServiceItem == null)
             {
                 foreach (ServiceItem item in allServiceItems)
                 {
@@ -755,18 +755,18 @@ namespace TeltaTia
             }
             else
             {
-                // In single-service mode, when not showing all services, every other item is
-                // dropped, leaving only the control's own item.
+                // In single-service mode every other item is dropped, also when all services are
+                // reloaded, leaving only the control's own item.
                 foreach (ServiceItem item in allServiceItems)
                 {
                     dataSource.Remove(item);
                 }
-                // Removing rows can leave the current row unselected; reselecting it keeps the
-                // selection-driven details in step.
-                if (grdServices.CurrentRow != null && !grdServices.CurrentRow.Selected)
-                {
-                    grdServices.CurrentRow.Selected = true;
-                }
+            }
+            // Removing rows can leave the current row unselected; reselecting it keeps the
+            // selection-driven details in step.
+            if (grdServices.CurrentRow != null && !grdServices.CurrentRow.Selected)
+            {
+                grdServices.CurrentRow.Selected = true;
             }
             // Keeps ServiceItems ordered by full name after items have been added or removed.
             ServiceItems.Sort(ServiceItemsList.ComparisonByFullName);
@@ -804,19 +804,21 @@ namespace TeltaTia
                         {
                             return;
                         }
-                        LogOnUserForm logOnUserForm = new LogOnUserForm(MainForm.ServiceUsername, MainForm.ServicePassword);
-                        if (shouldResumeTimer = (logOnUserForm.ShowDialog(this) != DialogResult.OK))
+                        using (LogOnUserForm logOnUserForm = new LogOnUserForm(MainForm.ServiceUsername, MainForm.ServicePassword))
                         {
-                            return;
+                            if (shouldResumeTimer = (logOnUserForm.ShowDialog(this) != DialogResult.OK))
+                            {
+                                return;
+                            }
+                            // The entered credentials are kept on MainForm for later installs as
+                            // well as on this item.
+                            MainForm.ServiceAccount = ServiceAccount.User;
+                            MainForm.ServiceUsername = logOnUserForm.Username;
+                            MainForm.ServicePassword = logOnUserForm.Password;
+                            serviceItem.ServiceLogonAccount = MainForm.ServiceAccount.ToString();
+                            serviceItem.ServiceLogonUsername = logOnUserForm.Username;
+                            serviceItem.ServiceLogonPassword = logOnUserForm.Password;
                         }
-                        // The entered credentials are kept on MainForm for later installs as well
-                        // as on this item.
-                        MainForm.ServiceAccount = ServiceAccount.User;
-                        MainForm.ServiceUsername = logOnUserForm.Username;
-                        MainForm.ServicePassword = logOnUserForm.Password;
-                        serviceItem.ServiceLogonAccount = MainForm.ServiceAccount.ToString();
-                        serviceItem.ServiceLogonUsername = logOnUserForm.Username;
-                        serviceItem.ServiceLogonPassword = logOnUserForm.Password;
                     }
                 }
                 finally
@@ -894,14 +896,16 @@ namespace TeltaTia
                         {
                             return;
                         }
-                        LogOnUserForm logOnUserForm = new LogOnUserForm(MainForm.ServiceUsername, MainForm.ServicePassword);
-                        if (shouldResumeTimer = (logOnUserForm.ShowDialog(this) != DialogResult.OK))
+                        using (LogOnUserForm logOnUserForm = new LogOnUserForm(MainForm.ServiceUsername, MainForm.ServicePassword))
                         {
-                            return;
+                            if (shouldResumeTimer = (logOnUserForm.ShowDialog(this) != DialogResult.OK))
+                            {
+                                return;
+                            }
+                            MainForm.ServiceAccount = ServiceAccount.User;
+                            MainForm.ServiceUsername = logOnUserForm.Username;
+                            MainForm.ServicePassword = logOnUserForm.Password;
                         }
-                        MainForm.ServiceAccount = ServiceAccount.User;
-                        MainForm.ServiceUsername = logOnUserForm.Username;
-                        MainForm.ServicePassword = logOnUserForm.Password;
                     }
                     finally
                     {
@@ -1188,7 +1192,12 @@ namespace TeltaTia
                     else
                     {
                         FileTraceListener.WriteLineInfo("Starting the service in standalone mode.");
-                        serviceController.Start();
+                        // As for a resource, a service already running or starting is left as it is.
+                        if (serviceController.Status != ServiceControllerStatus.Running &&
+                            serviceController.Status != ServiceControllerStatus.StartPending)
+                        {
+                            serviceController.Start();
+                        }
                     }
 
                     // WaitForStatus is given no timeout, so this blocks until the service reports
@@ -1200,8 +1209,11 @@ namespace TeltaTia
                 if (MainForm.CheckServicesTimerThread != null)
                     MainForm.CheckServicesTimerThread.RestartTimer();
             }
-            catch
+            catch (Exception e)
             {
+                // Start All passes every listed service; one not installed is passed over.
+                if (serviceItem.IsInstalled)
+                    MainForm.ExceptionHandler(null, e);
             }
         }
 
@@ -1302,7 +1314,8 @@ namespace TeltaTia
                             }
                         }
                     }
-                    else
+                    else if (serviceController.Status != ServiceControllerStatus.Stopped &&
+                             serviceController.Status != ServiceControllerStatus.StopPending)
                     {
                         serviceController.Stop();
                     }
@@ -1315,8 +1328,11 @@ namespace TeltaTia
                 if (MainForm.CheckServicesTimerThread != null)
                     MainForm.CheckServicesTimerThread.RestartTimer();
             }
-            catch
+            catch (Exception e)
             {
+                // Stop All passes every listed service; one not installed is passed over.
+                if (serviceItem.IsInstalled)
+                    MainForm.ExceptionHandler(null, e);
             }
         }
 
