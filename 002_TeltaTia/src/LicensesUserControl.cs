@@ -541,8 +541,12 @@ namespace TeltaTia
                 string licenseFilePath = webBrowser.Url.LocalPath;
                 Process.Start("notepad", licenseFilePath);
             }
-            catch
+            catch (Exception ex)
             {
+                using (new CenterDialog(FindForm()))
+                {
+                    MessageBox.Show(ex.Message, "Open in Notepad", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
         }
 

@@ -106,7 +106,8 @@ namespace TeltaTia.BitsUpdate
                     return false;
                 }
 
-                using (Stream stream = new WebClient().OpenRead(_updateManifestUrl))
+                using (WebClient webClient = new WebClient())
+                using (Stream stream = webClient.OpenRead(_updateManifestUrl))
                     _updateManifest = (XmlUpdateManifest)_manifestSerializer.Deserialize(stream);
 
                 if (!_updateManifest.Url.StartsWith("http"))
