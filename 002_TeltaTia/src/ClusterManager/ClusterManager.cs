@@ -480,7 +480,7 @@ namespace TeltaTia.ClusterManager
                 // The filter compares against the whole object path held in GroupComponent, so the
                 // group name sits in single quotes inside a double-quoted WQL literal. Backslashes are
                 // doubled and both quote characters escaped, so no group name changes the query text.
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + groupName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + EscapeWqlLiteral(groupName) + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject groupToResource in col)
@@ -516,7 +516,7 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var clusterResourceCollection = new List<string>();
 
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + groupName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + EscapeWqlLiteral(groupName) + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject groupToResource in col)
@@ -816,7 +816,7 @@ namespace TeltaTia.ClusterManager
 
                 // The resource name is escaped as the group name above, so a name holding a quote or
                 // backslash does not change the query.
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + EscapeWqlLiteral(resourceName) + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject resourceToResource in col)
@@ -850,7 +850,7 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var resources = new List<string>();
 
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToDependentResource WHERE Antecedent = ""MSCluster_Resource.Name='" + EscapeWqlLiteral(resourceName) + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject resourceToResource in col)
@@ -998,7 +998,7 @@ namespace TeltaTia.ClusterManager
 
                 // The name is escaped as above. Node names in PartComponent are not unescaped for
                 // backslashes, unlike the resource paths above.
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + EscapeWqlLiteral(resourceName) + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject node in col)
@@ -1032,7 +1032,7 @@ namespace TeltaTia.ClusterManager
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
                 var nodes = new List<string>();
 
-                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"") + @"'""");
+                var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + EscapeWqlLiteral(resourceName) + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
                 foreach (ManagementObject node in col)
@@ -1071,7 +1071,7 @@ namespace TeltaTia.ClusterManager
                 // The name is placed inside a double-quoted object path within a single-quoted WQL
                 // literal: backslashes are doubled and both quote characters escaped. Example: R\1 is
                 // matched as MSCluster_Resource.Name="R\\1".
-                var queryObj = new ObjectQuery(string.Format("SELECT * FROM MSCluster_NodeToActiveResource where PartComponent='MSCluster_Resource.Name=\"{0}\"'", resourceName.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"")));
+                var queryObj = new ObjectQuery(string.Format("SELECT * FROM MSCluster_NodeToActiveResource where PartComponent='MSCluster_Resource.Name=\"{0}\"'", EscapeWqlLiteral(resourceName)));
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var managementObjectCollection = GetManagementObjectCollection(searcher);
                 if (managementObjectCollection != null && managementObjectCollection.Count > 0)
@@ -1582,6 +1582,15 @@ namespace TeltaTia.ClusterManager
             managementScope.Connect();
 
             return managementScope;
+        }
+
+        /// <summary>
+        /// Escapes a name for a WQL string literal: backslashes are doubled and both quote
+        /// characters escaped, so no name changes the query text.
+        /// </summary>
+        private static string EscapeWqlLiteral(string value)
+        {
+            return value.Replace(@"\", @"\\").Replace("'", @"\'").Replace("\"", "\\\"");
         }
 
         /// <summary>
