@@ -10,7 +10,7 @@ set -e
 cd "$(dirname "$0")/.."
 # The program is built while its code is newer than it: the self-update replaces it in place.
 program=bin/Debug/net48/SQLDataCollectionServiceAdmin.exe
-if [ ! -f "$program" ] || [ -n "$(find 001_TeltaTia 002_TeltaTia stubs/System.* stubs/Microsoft.* SQLDataCollectionServiceAdmin.csproj -type f -newer "$program" -not -path '*/bin/*' -not -path '*/obj/*' -print -quit)" ]; then
+if [ ! -f "$program" ] || [ -n "$(find *.cs *.resx BitsUpdate ClusterManager Extensions Forms Helpers Resources stubs/System.* stubs/Microsoft.* SQLDataCollectionServiceAdmin.csproj -type f -newer "$program" -not -path '*/bin/*' -not -path '*/obj/*' -print -quit)" ]; then
     dotnet build SQLDataCollectionServiceAdmin.csproj -v q -nologo
 fi
 dotnet build stubs/SqlServer/SqlServer.csproj -v q -nologo

@@ -9,7 +9,7 @@ using Xunit;
 namespace TeltaTia.Tests
 {
     /// <summary>
-    /// The controls of 001_TeltaTia on a shown form, as a program uses them.
+    /// The program's library controls on a shown form, as a program uses them.
     /// </summary>
     public class LibraryControlTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace TeltaTia.Tests
 {
     /// <summary>
-    /// AsyncTask, WorkerThread, TimerThread and WorkerThreadHelper of 001_TeltaTia. They run alone,
+    /// AsyncTask, WorkerThread, TimerThread and WorkerThreadHelper of the program's library. They run alone,
     /// after the other classes: StopAllThreads and AbortAllThreads reach every registered thread.
     /// </summary>
     [CollectionDefinition("Thread registry", DisableParallelization = true)]

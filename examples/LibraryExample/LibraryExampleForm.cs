@@ -1,4 +1,4 @@
-// A short example of the library controls of 001_TeltaTia, used as a program would use them:
+// A short example of the library controls of SQLDataCollectionServiceAdmin, used as a program would use them:
 // a task with a progress form that can be cancelled, a watermarked filter for a property grid,
 // a sortable list that a toggle button locks under a transparent cover, a connection string
 // whose password is masked, and a trace shown in a box.
