@@ -250,7 +250,7 @@ namespace TeltaTia
 			{
 				MainForm.SaveUpdateSettingsToRegistry(cmbUpdateURL.Text, chkAutomaticUpdate.Checked, (int)cmbAutomaticUpdateTime.SelectedValue);
 
-				var enabledServiceItems = MainForm.ServiceItems.FindAll(x => (int)x.LastEnabledRowIdx > 1);
+				var enabledServiceItems = MainForm.ServiceItems.FindAll(x => x.LastEnabledRowIdx > DataGridMenuItemIndex.Database);
 				foreach (var serviceItem in enabledServiceItems)
 				{
 					using (var cn = new SqlConnection(serviceItem.ConnectionString))

@@ -78,7 +78,7 @@ namespace TeltaTia
             this.label9 = new System.Windows.Forms.Label();
             this.pnlResults = new System.Windows.Forms.Panel();
             this.ctxGridMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.tsInstalAll = new System.Windows.Forms.ToolStripMenuItem();
+            this.tsInstallAll = new System.Windows.Forms.ToolStripMenuItem();
             this.tsUninstallAll = new System.Windows.Forms.ToolStripMenuItem();
             this.tsStartAll = new System.Windows.Forms.ToolStripMenuItem();
             this.tsStopAll = new System.Windows.Forms.ToolStripMenuItem();
@@ -649,7 +649,7 @@ namespace TeltaTia
             // ctxGridMenu
             // 
             this.ctxGridMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.tsInstalAll,
+            this.tsInstallAll,
             this.tsUninstallAll,
             this.tsStartAll,
             this.tsStopAll,
@@ -669,11 +669,11 @@ namespace TeltaTia
             this.ctxGridMenu.Size = new System.Drawing.Size(138, 308);
             this.ctxGridMenu.ItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.ctxGridMenu_ItemClicked);
             // 
-            // tsInstalAll
+            // tsInstallAll
             // 
-            this.tsInstalAll.Name = "tsInstalAll";
-            this.tsInstalAll.Size = new System.Drawing.Size(137, 22);
-            this.tsInstalAll.Text = "Install All";
+            this.tsInstallAll.Name = "tsInstallAll";
+            this.tsInstallAll.Size = new System.Drawing.Size(137, 22);
+            this.tsInstallAll.Text = "Install All";
             // 
             // tsUninstallAll
             // 
@@ -837,7 +837,7 @@ namespace TeltaTia
         private System.Windows.Forms.Label lblClusterHostInfo;
         private System.Windows.Forms.Panel pnlCommonButtons;
         private System.Windows.Forms.ContextMenuStrip ctxGridMenu;
-        private System.Windows.Forms.ToolStripMenuItem tsInstalAll;
+        private System.Windows.Forms.ToolStripMenuItem tsInstallAll;
         private System.Windows.Forms.ToolStripMenuItem tsUninstallAll;
         private System.Windows.Forms.ToolStripMenuItem tsStartAll;
         private System.Windows.Forms.ToolStripMenuItem tsStopAll;

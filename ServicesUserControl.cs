@@ -55,102 +55,93 @@ namespace TeltaTia
             // line.
             grdServices.ColumnHeadersDefaultCellStyle.WrapMode = DataGridViewTriState.False;
 
-            // <new column 1> SQL Server Instance
-            DataGridViewColumn c0 = new DataGridViewTextBoxColumn();
-            c0.Name = "Instance";
-            c0.HeaderText = "SQL Server Instance";
-            c0.DataPropertyName = "SQLServerFullName";
-            grdServices.Columns.Add(c0);
+            // SQL Server Instance
+            DataGridViewColumn column = new DataGridViewTextBoxColumn();
+            column.Name = "Instance";
+            column.HeaderText = "SQL Server Instance";
+            column.DataPropertyName = "SQLServerFullName";
+            grdServices.Columns.Add(column);
 
-            // <new column 2>
-            c0 = new DataGridViewImageColumn();
-            c0.Name = "ServiceStatusImage";
-            c0.HeaderText = "";
-            c0.Width = 20;
-            c0.Resizable = DataGridViewTriState.False;
-            c0.DataPropertyName = "ServiceStatusImage";
-            grdServices.Columns.Add(c0);
+            column = new DataGridViewImageColumn();
+            column.Name = "ServiceStatusImage";
+            column.HeaderText = "";
+            column.Width = 20;
+            column.Resizable = DataGridViewTriState.False;
+            column.DataPropertyName = "ServiceStatusImage";
+            grdServices.Columns.Add(column);
 
-            // <new column 3>
-            c0 = new DataGridViewTextBoxColumn();
-            c0.Name = "ServiceStatusText";
-            c0.HeaderText = "Status";
-            c0.DataPropertyName = "ServiceStatus";
-            grdServices.Columns.Add(c0);
+            column = new DataGridViewTextBoxColumn();
+            column.Name = "ServiceStatusText";
+            column.HeaderText = "Status";
+            column.DataPropertyName = "ServiceStatus";
+            grdServices.Columns.Add(column);
 
-            // <new column 4>
-            c0 = new DataGridViewImageColumn();
-            c0.Name = "ServiceStateImage";
-            c0.HeaderText = "";
-            c0.Width = 20;
-            c0.Resizable = DataGridViewTriState.False;
-            c0.DataPropertyName = "ServiceStateImage";
-            grdServices.Columns.Add(c0);
+            column = new DataGridViewImageColumn();
+            column.Name = "ServiceStateImage";
+            column.HeaderText = "";
+            column.Width = 20;
+            column.Resizable = DataGridViewTriState.False;
+            column.DataPropertyName = "ServiceStateImage";
+            grdServices.Columns.Add(column);
 
-            // <new column 5>
-            c0 = new DataGridViewTextBoxColumn();
-            c0.Name = "ServiceStateText";
-            c0.HeaderText = "State";
-            c0.DataPropertyName = "ServiceStateText";
-            grdServices.Columns.Add(c0);
+            column = new DataGridViewTextBoxColumn();
+            column.Name = "ServiceStateText";
+            column.HeaderText = "State";
+            column.DataPropertyName = "ServiceStateText";
+            grdServices.Columns.Add(column);
 
-            // <new column 6> Port
-            c0 = new DataGridViewTextBoxColumn();
-            c0.Name = "ServicePort";
-            c0.HeaderText = "Port";
-            c0.DataPropertyName = "ServicePort";
-            grdServices.Columns.Add(c0);
+            // Port
+            column = new DataGridViewTextBoxColumn();
+            column.Name = "ServicePort";
+            column.HeaderText = "Port";
+            column.DataPropertyName = "ServicePort";
+            grdServices.Columns.Add(column);
 
-            // <new column 7> Service Name
-            c0 = new DataGridViewTextBoxColumn();
-            c0.Name = "ServiceName";
-            c0.HeaderText = "Service Name";
-            c0.DataPropertyName = "ServiceName";
-            grdServices.Columns.Add(c0);
+            // Service Name
+            column = new DataGridViewTextBoxColumn();
+            column.Name = "ServiceName";
+            column.HeaderText = "Service Name";
+            column.DataPropertyName = "ServiceName";
+            grdServices.Columns.Add(column);
 
-            // <new column 8>
-            c0 = new DataGridViewTextBoxColumn();
-            c0.Name = "ServiceVersion";
-            c0.HeaderText = "Version";
-            c0.DataPropertyName = "ServiceVersion";
-            grdServices.Columns.Add(c0);
+            column = new DataGridViewTextBoxColumn();
+            column.Name = "ServiceVersion";
+            column.HeaderText = "Version";
+            column.DataPropertyName = "ServiceVersion";
+            grdServices.Columns.Add(column);
 
-            // <new column 9>
-            c0 = new DataGridViewTextBoxColumn();
-            c0.Name = "ServiceClusterResource";
-            c0.HeaderText = "Cluster Resource";
-            c0.DataPropertyName = "ServiceClusterResource";
-            grdServices.Columns.Add(c0);
+            column = new DataGridViewTextBoxColumn();
+            column.Name = "ServiceClusterResource";
+            column.HeaderText = "Cluster Resource";
+            column.DataPropertyName = "ServiceClusterResource";
+            grdServices.Columns.Add(column);
 
-            // <new column 10>
-            c0 = new DataGridViewTextBoxColumn();
-            c0.Name = "ServiceStartupType";
-            c0.HeaderText = "Startup Type";
-            c0.DataPropertyName = "ServiceStartupType";
-            grdServices.Columns.Add(c0);
+            column = new DataGridViewTextBoxColumn();
+            column.Name = "ServiceStartupType";
+            column.HeaderText = "Startup Type";
+            column.DataPropertyName = "ServiceStartupType";
+            grdServices.Columns.Add(column);
 
-            // <new column 11>
-            c0 = new DataGridViewTextBoxColumn();
-            c0.Name = "ServiceLogonAccount";
-            c0.HeaderText = "Logon Account";
-            c0.DataPropertyName = "ServiceLogonAccount";
-            grdServices.Columns.Add(c0);
+            column = new DataGridViewTextBoxColumn();
+            column.Name = "ServiceLogonAccount";
+            column.HeaderText = "Logon Account";
+            column.DataPropertyName = "ServiceLogonAccount";
+            grdServices.Columns.Add(column);
 
-            // <new column 12>
-            c0 = new DataGridViewTextBoxColumn();
-            c0.Name = "ServiceFolder";
-            c0.HeaderText = "Running Folder";
-            c0.DataPropertyName = "ServiceFolder";
-            grdServices.Columns.Add(c0);
+            column = new DataGridViewTextBoxColumn();
+            column.Name = "ServiceFolder";
+            column.HeaderText = "Running Folder";
+            column.DataPropertyName = "ServiceFolder";
+            grdServices.Columns.Add(column);
 
             // With no single ServiceItem, the list shows installed services and those with
-            // LastEnabledRowIdx of at least 5, the same test SynchronizeServiceItems applies. With
+            // LastEnabledRowIdx of at least Services, the same test SynchronizeServiceItems applies. With
             // one, only that exact instance is shown.
             ServiceItems.AddRange(MainForm.ServiceItems.FindAll(
                 delegate(ServiceItem x)
                 {
                     return (ServiceItem == null)
-                               ? ((int)x.LastEnabledRowIdx >= 5 || x.IsInstalled)
+                               ? (x.LastEnabledRowIdx >= DataGridMenuItemIndex.Services || x.IsInstalled)
                                : ReferenceEquals(x, ServiceItem);
                 }));
             _dataSource.DataSource = new BindingObservableList<ServiceItem>(ServiceItems);
@@ -397,7 +388,7 @@ namespace TeltaTia
                 return;
             }
 
-            using (CenterDialog centerDialog = new CenterDialog(FindForm()))
+            using (new CenterDialog(FindForm()))
             using (ServicePropertiesDialog dialog = new ServicePropertiesDialog(MainForm, serviceItem))
             {
                 dialog.ShowDialog();
@@ -713,7 +704,7 @@ namespace TeltaTia
                 }
             }
 
-            btnInstallAll.Enabled = tsInstalAll.Enabled = !allServicesInstalled;
+            btnInstallAll.Enabled = tsInstallAll.Enabled = !allServicesInstalled;
             btnUninstallAll.Enabled = tsUninstallAll.Enabled = !allServicesNotInstalled;
             btnStartAll.Enabled = tsStartAll.Enabled = !allServicesRunning && !allServicesNotInstalled;
             btnStopAll.Enabled = tsStopAll.Enabled = !allServicesStopped && !allServicesNotInstalled;
@@ -737,7 +728,7 @@ namespace TeltaTia
             {
                 foreach (ServiceItem item in allServiceItems)
                 {
-                    if ((int)item.LastEnabledRowIdx >= 5 || item.IsInstalled)
+                    if (item.LastEnabledRowIdx >= DataGridMenuItemIndex.Services || item.IsInstalled)
                     {
                         if (!dataSource.Contains(item))
                         {
@@ -1245,8 +1236,8 @@ namespace TeltaTia
                 if (MainForm.CheckServicesTimerThread != null)
                     MainForm.CheckServicesTimerThread.ResumeTimer();
 
-                // RestartAllServices passes false so the progress form stays up between the stop
-                // phase and the start phase.
+                // RestartAllServices passes false and hides the progress form itself once the start
+                // phase completes.
                 if (hideProgressFormOnCompletion)
                 {
                     MainForm.ProgressForm_Hide();
