@@ -113,11 +113,11 @@ namespace TeltaTia.ClusterManager
             // ToString on a ManagementObject returns its path, so this check accepts only objects
             // whose path names the MSCluster_Cluster class in the root\MSCluster namespace. Any
             // other object throws here, before _instance is set or any property is read.
-            string tClass = queryObj.ToString();
-            if (tClass.IndexOf(@"\root\MSCluster:MSCluster_Cluster") == -1)
+            string path = queryObj.ToString();
+            if (path.IndexOf(@"\root\MSCluster:MSCluster_Cluster") == -1)
             {
                 throw new ClusterManagerException(string.Format(
-                    ClusterResources.Error_TypeClassInvalid, tClass, @"\root\MSCluster:MSCluster_Cluster"));
+                    ClusterResources.Error_TypeClassInvalid, path, @"\root\MSCluster:MSCluster_Cluster"));
             }
 
             this._instance = queryObj;
@@ -167,7 +167,7 @@ namespace TeltaTia.ClusterManager
                 "EnableEventLogReplication");
             // Enum properties go through GetPropertyEnum with Unknown as the fallback.
             // EnableSharedVolumes, FixQuorum, IgnorePersistentStateOnStartup and SecurityLevel are
-            // read as UInt32, while Status on line 246 is read as a string.
+            // read as UInt32, while Status, further down, is read as a string.
             this.EnableSharedVolumes = ClusterManager.GetPropertyEnum<UInt32, SharedVolumes>(
                 queryObj, "EnableSharedVolumes", SharedVolumes.Unknown);
             this.FixQuorum = ClusterManager.GetPropertyEnum<UInt32, FixQuorumState>(
@@ -385,7 +385,7 @@ namespace TeltaTia.ClusterManager
                 // The private properties are converted into a management base object before
                 // assignment. The Instance property cannot take the ClusterPrivateProperties
                 // wrapper itself.
-                this.Instance["PrivateProperties"] = ClusterPrivateProperties.ConvertToManagemenBaseObject(this.PrivateProperties);
+                this.Instance["PrivateProperties"] = ClusterPrivateProperties.ConvertToManagementBaseObject(this.PrivateProperties);
             }
 
             // An exception while setting either arbitration time is swallowed, so Put below still

@@ -18,9 +18,9 @@ namespace TeltaTia.ClusterManager
         public ClusterGroup(ManagementObject queryObj)
         {
             // As in ClusterResource, the path text shows the class; any other class throws.
-            var type = queryObj.ToString();
-            if (type.IndexOf(@"\root\MSCluster:MSCluster_ResourceGroup") == -1)
-                throw new ClusterManagerException(String.Format(ClusterResources.Error_TypeClassInvalid, type, @"\root\MSCluster:MSCluster_ResourceGroup"));
+            var path = queryObj.ToString();
+            if (path.IndexOf(@"\root\MSCluster:MSCluster_ResourceGroup") == -1)
+                throw new ClusterManagerException(String.Format(ClusterResources.Error_TypeClassInvalid, path, @"\root\MSCluster:MSCluster_ResourceGroup"));
 
             _instance = queryObj;
         }

@@ -70,32 +70,32 @@ namespace TeltaTia.ClusterManager
         {
             add
             {
-                ResourceStateChangeEventHandler handler2;
-                ResourceStateChangeEventHandler onClusterObjectAdd = m_OnClusterObjectAdd;
+                ResourceStateChangeEventHandler comparand;
+                ResourceStateChangeEventHandler current = m_OnClusterObjectAdd;
                 do
                 {
-                    handler2 = onClusterObjectAdd;
-                    var handler3 =
+                    comparand = current;
+                    var updated =
                         (ResourceStateChangeEventHandler)
-                        Delegate.Combine(handler2, value);
+                        Delegate.Combine(comparand, value);
                     // CompareExchange returns the value it found; the loop ends only when that
                     // equals the value the new delegate was built from, meaning the swap took
                     // effect.
-                    onClusterObjectAdd = Interlocked.CompareExchange(ref m_OnClusterObjectAdd, handler3, handler2);
-                } while (onClusterObjectAdd != handler2);
+                    current = Interlocked.CompareExchange(ref m_OnClusterObjectAdd, updated, comparand);
+                } while (current != comparand);
             }
             remove
             {
-                ResourceStateChangeEventHandler handler2;
-                ResourceStateChangeEventHandler onClusterObjectAdd = m_OnClusterObjectAdd;
+                ResourceStateChangeEventHandler comparand;
+                ResourceStateChangeEventHandler current = m_OnClusterObjectAdd;
                 do
                 {
-                    handler2 = onClusterObjectAdd;
-                    var handler3 =
+                    comparand = current;
+                    var updated =
                         (ResourceStateChangeEventHandler)
-                        Delegate.Remove(handler2, value);
-                    onClusterObjectAdd = Interlocked.CompareExchange(ref m_OnClusterObjectAdd, handler3, handler2);
-                } while (onClusterObjectAdd != handler2);
+                        Delegate.Remove(comparand, value);
+                    current = Interlocked.CompareExchange(ref m_OnClusterObjectAdd, updated, comparand);
+                } while (current != comparand);
             }
         }
 
@@ -103,29 +103,29 @@ namespace TeltaTia.ClusterManager
         {
             add
             {
-                ResourceStateChangeEventHandler handler2;
-                ResourceStateChangeEventHandler onClusterObjectRemove = m_OnClusterObjectRemove;
+                ResourceStateChangeEventHandler comparand;
+                ResourceStateChangeEventHandler current = m_OnClusterObjectRemove;
                 do
                 {
-                    handler2 = onClusterObjectRemove;
-                    var handler3 =
+                    comparand = current;
+                    var updated =
                         (ResourceStateChangeEventHandler)
-                        Delegate.Combine(handler2, value);
-                    onClusterObjectRemove = Interlocked.CompareExchange(ref m_OnClusterObjectRemove, handler3, handler2);
-                } while (onClusterObjectRemove != handler2);
+                        Delegate.Combine(comparand, value);
+                    current = Interlocked.CompareExchange(ref m_OnClusterObjectRemove, updated, comparand);
+                } while (current != comparand);
             }
             remove
             {
-                ResourceStateChangeEventHandler handler2;
-                ResourceStateChangeEventHandler onClusterObjectRemove = m_OnClusterObjectRemove;
+                ResourceStateChangeEventHandler comparand;
+                ResourceStateChangeEventHandler current = m_OnClusterObjectRemove;
                 do
                 {
-                    handler2 = onClusterObjectRemove;
-                    var handler3 =
+                    comparand = current;
+                    var updated =
                         (ResourceStateChangeEventHandler)
-                        Delegate.Remove(handler2, value);
-                    onClusterObjectRemove = Interlocked.CompareExchange(ref m_OnClusterObjectRemove, handler3, handler2);
-                } while (onClusterObjectRemove != handler2);
+                        Delegate.Remove(comparand, value);
+                    current = Interlocked.CompareExchange(ref m_OnClusterObjectRemove, updated, comparand);
+                } while (current != comparand);
             }
         }
 
@@ -133,31 +133,29 @@ namespace TeltaTia.ClusterManager
         {
             add
             {
-                ResourceStateChangeEventHandler handler2;
-                ResourceStateChangeEventHandler onGroupStateChange = m_OnGroupStateChange;
+                ResourceStateChangeEventHandler comparand;
+                ResourceStateChangeEventHandler current = m_OnGroupStateChange;
                 do
                 {
-                    handler2 = onGroupStateChange;
-                    var handler3 =
+                    comparand = current;
+                    var updated =
                         (ResourceStateChangeEventHandler)
-                        Delegate.Combine(handler2, value);
-                    onGroupStateChange = Interlocked.CompareExchange(ref m_OnGroupStateChange, handler3, handler2);
-                } while (onGroupStateChange != handler2);
+                        Delegate.Combine(comparand, value);
+                    current = Interlocked.CompareExchange(ref m_OnGroupStateChange, updated, comparand);
+                } while (current != comparand);
             }
             remove
             {
-                ResourceStateChangeEventHandler handler2;
-                // This local shadows the field, so the field itself is reached through this. in
-                // the CompareExchange below.
-                ResourceStateChangeEventHandler m_OnGroupStateChange = this.m_OnGroupStateChange;
+                ResourceStateChangeEventHandler comparand;
+                ResourceStateChangeEventHandler current = m_OnGroupStateChange;
                 do
                 {
-                    handler2 = m_OnGroupStateChange;
-                    var handler3 =
+                    comparand = current;
+                    var updated =
                         (ResourceStateChangeEventHandler)
-                        Delegate.Remove(handler2, value);
-                    m_OnGroupStateChange = Interlocked.CompareExchange(ref this.m_OnGroupStateChange, handler3, handler2);
-                } while (m_OnGroupStateChange != handler2);
+                        Delegate.Remove(comparand, value);
+                    current = Interlocked.CompareExchange(ref m_OnGroupStateChange, updated, comparand);
+                } while (current != comparand);
             }
         }
 
@@ -165,29 +163,29 @@ namespace TeltaTia.ClusterManager
         {
             add
             {
-                ResourceStateChangeEventHandler handler2;
-                ResourceStateChangeEventHandler OnResourceStateChange = m_OnResourceStateChange;
+                ResourceStateChangeEventHandler comparand;
+                ResourceStateChangeEventHandler current = m_OnResourceStateChange;
                 do
                 {
-                    handler2 = OnResourceStateChange;
-                    var handler3 =
+                    comparand = current;
+                    var updated =
                         (ResourceStateChangeEventHandler)
-                        Delegate.Combine(handler2, value);
-                    OnResourceStateChange = Interlocked.CompareExchange(ref m_OnResourceStateChange, handler3, handler2);
-                } while (OnResourceStateChange != handler2);
+                        Delegate.Combine(comparand, value);
+                    current = Interlocked.CompareExchange(ref m_OnResourceStateChange, updated, comparand);
+                } while (current != comparand);
             }
             remove
             {
-                ResourceStateChangeEventHandler handler2;
-                ResourceStateChangeEventHandler OnResourceStateChange = m_OnResourceStateChange;
+                ResourceStateChangeEventHandler comparand;
+                ResourceStateChangeEventHandler current = m_OnResourceStateChange;
                 do
                 {
-                    handler2 = OnResourceStateChange;
-                    var handler3 =
+                    comparand = current;
+                    var updated =
                         (ResourceStateChangeEventHandler)
-                        Delegate.Remove(handler2, value);
-                    OnResourceStateChange = Interlocked.CompareExchange(ref m_OnResourceStateChange, handler3, handler2);
-                } while (OnResourceStateChange != handler2);
+                        Delegate.Remove(comparand, value);
+                    current = Interlocked.CompareExchange(ref m_OnResourceStateChange, updated, comparand);
+                } while (current != comparand);
             }
         }
 
@@ -256,14 +254,14 @@ namespace TeltaTia.ClusterManager
             try
             {
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-                var clusterGroupColection = new List<ClusterGroup>();
+                var clusterGroups = new List<ClusterGroup>();
 
                 var queryObj = new ObjectQuery("SELECT * FROM MSCluster_ResourceGroup");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 foreach (ManagementObject resourceGroup in GetManagementObjectCollection(searcher))
-                    clusterGroupColection.Add(new ClusterGroup(resourceGroup));
+                    clusterGroups.Add(new ClusterGroup(resourceGroup));
 
-                return clusterGroupColection;
+                return clusterGroups;
             }
             catch (ManagementException mex)
             {
@@ -280,14 +278,14 @@ namespace TeltaTia.ClusterManager
             try
             {
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-                var clusterGroupColection = new List<string>();
+                var groupNames = new List<string>();
 
                 var queryObj = new ObjectQuery("SELECT * FROM MSCluster_ResourceGroup");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 foreach (ManagementObject resourceGroup in GetManagementObjectCollection(searcher))
-                    clusterGroupColection.Add(GetPropertyValue<string>(resourceGroup, "Name"));
+                    groupNames.Add(GetPropertyValue<string>(resourceGroup, "Name"));
 
-                return clusterGroupColection;
+                return groupNames;
             }
             catch (ManagementException mex)
             {
@@ -348,9 +346,7 @@ namespace TeltaTia.ClusterManager
                 var queryObj = new ObjectQuery("SELECT * FROM MSCluster_ResourceGroup where Name = '" + groupName.Replace(@"\", @"\\").Replace("'", @"\'") + "'");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var managementObjectCollection = GetManagementObjectCollection(searcher);
-                var clusterGroup = managementObjectCollection.Count > 0; 
-                
-                return clusterGroup;
+                return managementObjectCollection.Count > 0;
             }
             catch
             {
@@ -448,14 +444,14 @@ namespace TeltaTia.ClusterManager
             try
             {
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-                var clusterResourceCollection = new List<string>();
+                var resourceNames = new List<string>();
 
                 var queryObj = new ObjectQuery("SELECT * FROM MSCluster_Resource");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 foreach (ManagementObject resource in GetManagementObjectCollection(searcher))
-                    clusterResourceCollection.Add(GetPropertyValue<string>(resource, "Name"));
+                    resourceNames.Add(GetPropertyValue<string>(resource, "Name"));
 
-                return clusterResourceCollection;
+                return resourceNames;
             }
             catch (ManagementException mex)
             {
@@ -514,7 +510,7 @@ namespace TeltaTia.ClusterManager
             try
             {
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-                var clusterResourceCollection = new List<string>();
+                var resourceNames = new List<string>();
 
                 var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceGroupToResource WHERE GroupComponent = ""MSCluster_ResourceGroup.Name='" + EscapeWqlLiteral(groupName) + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
@@ -526,9 +522,9 @@ namespace TeltaTia.ClusterManager
                      * por ello se extrae el el nombre del servidor usando el método Replace
                      * */
                     var resourceName = groupToResource["PartComponent"].ToString().Replace(@"MSCluster_Resource.Name=""", "").Replace(@"""", "").Replace(@"\\", @"\");
-                    clusterResourceCollection.Add(resourceName);
+                    resourceNames.Add(resourceName);
                 }//end foreach
-                return clusterResourceCollection;
+                return resourceNames;
             }
             catch (ManagementException mex)
             {
@@ -619,9 +615,9 @@ namespace TeltaTia.ClusterManager
                 throw new ClusterManagerException(string.Format(ClusterResources.Error_ParamEmpty, "resource"));
             try
             {
-                using (var mBaseObject = resource.Instance.GetMethodParameters("DeleteResource"))
+                using (var inParams = resource.Instance.GetMethodParameters("DeleteResource"))
                 {
-                    resource.Instance.InvokeMethod("DeleteResource", mBaseObject, null);
+                    resource.Instance.InvokeMethod("DeleteResource", inParams, null);
                 }
             }
             catch (ManagementException mex)
@@ -642,7 +638,7 @@ namespace TeltaTia.ClusterManager
             try
             {
                 var resource = GetResource(resourceName);
-                // If no resource has this name, GetResource returns null and the overload below
+                // If no resource has this name, GetResource returns null and the overload above
                 // throws its empty-parameter error, wrapped again here.
                 DeleteResource(resource);
             }
@@ -670,9 +666,7 @@ namespace TeltaTia.ClusterManager
                 var queryObj = new ObjectQuery("SELECT * FROM MSCluster_Resource where Name = '" + resourceName.Replace(@"\", @"\\").Replace("'", @"\'") + "'");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var managementObjectCollection = GetManagementObjectCollection(searcher);
-                var clusterResource = managementObjectCollection.Count > 0;
-
-                return clusterResource;
+                return managementObjectCollection.Count > 0;
             }
             catch 
             {
@@ -756,10 +750,10 @@ namespace TeltaTia.ClusterManager
                 if (OperationSystem < WindowsOperationSystem.Windows2008)
                     return;
 
-                using (var mBaseObject = resource.Instance.GetMethodParameters("AddPossibleOwner"))
+                using (var inParams = resource.Instance.GetMethodParameters("AddPossibleOwner"))
                 {
-                    mBaseObject["NodeName"] = nodeName;
-                    resource.Instance.InvokeMethod("AddPossibleOwner", mBaseObject, null);
+                    inParams["NodeName"] = nodeName;
+                    resource.Instance.InvokeMethod("AddPossibleOwner", inParams, null);
                 }
             }
 
@@ -785,7 +779,7 @@ namespace TeltaTia.ClusterManager
 
         /// <summary>
         /// No empty-name check here; GetResource supplies it. A missing resource reaches the null
-        /// check in the overload below.
+        /// check in the overload above.
         /// </summary>
         public void AddPossibleOwnerToResource(string resourceName, string nodeName)
         {
@@ -889,12 +883,12 @@ namespace TeltaTia.ClusterManager
                 throw new ClusterManagerException(string.Format(ClusterResources.Error_ParamEmpty, "dependents"));
             try
             {
-                using (var mBaseObject = resource.Instance.GetMethodParameters("AddDependency"))
+                using (var inParams = resource.Instance.GetMethodParameters("AddDependency"))
                 {
                     foreach (var depName in dependents)
                     {
-                        mBaseObject["Resource"] = depName;
-                        resource.Instance.InvokeMethod("AddDependency", mBaseObject, null);
+                        inParams["Resource"] = depName;
+                        resource.Instance.InvokeMethod("AddDependency", inParams, null);
                     }//end foreach
                 }
             }
@@ -1001,13 +995,13 @@ namespace TeltaTia.ClusterManager
                 var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + EscapeWqlLiteral(resourceName) + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
-                foreach (ManagementObject node in col)
+                foreach (ManagementObject resourceToPossibleOwner in col)
                 {
                     /* la propiedad PartComponent viene con el formato: 
                      * MSCluster_Node.Name="Server Name"
                      * por ello se extrae el el nombre del servidor usando el método Replace
                      * */
-                    var nodeName = node["PartComponent"].ToString().Replace(@"MSCluster_Node.Name=""", "").Replace(@"""", "");
+                    var nodeName = resourceToPossibleOwner["PartComponent"].ToString().Replace(@"MSCluster_Node.Name=""", "").Replace(@"""", "");
                     nodes.Add(GetNode(nodeName));
                 }//end foreach
                 return nodes;
@@ -1035,13 +1029,13 @@ namespace TeltaTia.ClusterManager
                 var queryObj = new ObjectQuery(@"SELECT * FROM MSCluster_ResourceToPossibleOwner  WHERE GroupComponent = ""MSCluster_Resource.Name='" + EscapeWqlLiteral(resourceName) + @"'""");
                 var searcher = new ManagementObjectSearcher(managementScope, queryObj);
                 var col = GetManagementObjectCollection(searcher);
-                foreach (ManagementObject node in col)
+                foreach (ManagementObject resourceToPossibleOwner in col)
                 {
                     /* la propiedad PartComponent viene con el formato: 
                      * MSCluster_Node.Name="Server Name"
                      * por ello se extrae el el nombre del servidor usando el método Replace
                      * */
-                    var nodeName = node["PartComponent"].ToString().Replace(@"MSCluster_Node.Name=""", "").Replace(@"""", "");
+                    var nodeName = resourceToPossibleOwner["PartComponent"].ToString().Replace(@"MSCluster_Node.Name=""", "").Replace(@"""", "");
                     nodes.Add(nodeName);
                 }//end foreach
                 return nodes;
@@ -1604,9 +1598,9 @@ namespace TeltaTia.ClusterManager
             using (ManagementObjectCollection collection = searcher.Get())
             {
                 var searchResultsCollection = new List<ManagementObject>(collection.Count);
-                foreach (ManagementObject num in collection)
+                foreach (ManagementObject managementObject in collection)
                 {
-                    searchResultsCollection.Add(num);
+                    searchResultsCollection.Add(managementObject);
                 }
                 return searchResultsCollection;
             }
@@ -1650,7 +1644,7 @@ namespace TeltaTia.ClusterManager
         /// <summary>
         /// Always returns an empty array; the property is not read.
         /// </summary>
-        public static TU[] GetPropertyArrayEnum<T, TU>(ManagementBaseObject queryObj, string namePropertye)
+        public static TU[] GetPropertyArrayEnum<T, TU>(ManagementBaseObject queryObj, string propertyName)
         {
             var res = new List<TU>();
             try

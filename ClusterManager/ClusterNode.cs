@@ -48,11 +48,11 @@ namespace TeltaTia.ClusterManager
             // The WMI object's string form is its path, so the class check is a substring search;
             // any object whose path contains the MSCluster_Node class passes, on any server or
             // namespace prefix.
-            string value = queryObj.ToString();
-            if (value.IndexOf("\\root\\MSCluster:MSCluster_Node") == -1)
+            string path = queryObj.ToString();
+            if (path.IndexOf("\\root\\MSCluster:MSCluster_Node") == -1)
             {
                 throw new ClusterManagerException(string.Format(ClusterResources.Error_TypeClassInvalid, 
-                                                            value, 
+                                                            path, 
                                                             @"\root\MSCluster:MSCluster_Node"));
             }
             // The instance is stored before loading, so a failure inside LoadFromManagementObject
@@ -196,7 +196,7 @@ namespace TeltaTia.ClusterManager
             if (opSystem == WindowsOperationSystem.Windows2008 ||
                 opSystem == WindowsOperationSystem.Windows2008R2)
             {
-                Instance["PrivateProperties"] = ClusterPrivateProperties.ConvertToManagemenBaseObject(PrivateProperties);
+                Instance["PrivateProperties"] = ClusterPrivateProperties.ConvertToManagementBaseObject(PrivateProperties);
             }
             Instance["Roles"] = Roles;
             // Event log replication is written only for Windows 2003 and 2003 R2, and only when a

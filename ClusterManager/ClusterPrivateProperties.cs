@@ -19,7 +19,7 @@ namespace TeltaTia.ClusterManager
 
         /// <summary>
         /// Snapshots the resource's PrivateProperties into an array; edits go to that array until
-        /// ConvertToManagemenBaseObject writes them back.
+        /// ConvertToManagementBaseObject writes them back.
         /// </summary>
         public ClusterPrivateProperties(ManagementObject queryObj) : this()
         {
@@ -39,9 +39,9 @@ namespace TeltaTia.ClusterManager
         /// </summary>
         public void SetPropertyValue(string propertyName, object value)
         {
-            foreach (PropertyData properties in PropertyData) {
-                if (string.Equals(properties.Name, propertyName, StringComparison.OrdinalIgnoreCase)) {
-                    properties.Value = value;
+            foreach (PropertyData property in PropertyData) {
+                if (string.Equals(property.Name, propertyName, StringComparison.OrdinalIgnoreCase)) {
+                    property.Value = value;
                 }
             }
         }
@@ -50,7 +50,7 @@ namespace TeltaTia.ClusterManager
 
         /// <summary>
         /// Disposes the underlying PrivateProperties object, so any object returned by
-        /// ConvertToManagemenBaseObject becomes unusable afterwards.
+        /// ConvertToManagementBaseObject becomes unusable afterwards.
         /// </summary>
         public void Dispose()
         {
@@ -66,7 +66,7 @@ namespace TeltaTia.ClusterManager
         /// </summary>
         /// <param name="clsprop"><see cref="TeltaTia.ClusterManager.ClusterPrivateProperties"/> to convert</param>
         /// <returns><see cref="System.Management.ManagementBaseObject"/></returns>
-        public static System.Management.ManagementBaseObject ConvertToManagemenBaseObject(ClusterPrivateProperties clsprop)
+        public static System.Management.ManagementBaseObject ConvertToManagementBaseObject(ClusterPrivateProperties clsprop)
         {
             // Returns the same instance, not a copy, with every array value written into it.
             System.Management.ManagementBaseObject o = clsprop.Instance;

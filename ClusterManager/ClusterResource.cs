@@ -83,9 +83,9 @@ namespace TeltaTia.ClusterManager
           
             // The object path text is checked because only MSCluster_Resource instances may be
             // wrapped; any other class throws before the instance is stored.
-            var type = queryObj.ToString();
-            if(type.IndexOf(@"\root\MSCluster:MSCluster_Resource") == -1)
-                    throw new ClusterManagerException(String.Format(ClusterResources.Error_TypeClassInvalid,type,@"\root\MSCluster:MSCluster_Resource"));
+            var path = queryObj.ToString();
+            if(path.IndexOf(@"\root\MSCluster:MSCluster_Resource") == -1)
+                    throw new ClusterManagerException(String.Format(ClusterResources.Error_TypeClassInvalid,path,@"\root\MSCluster:MSCluster_Resource"));
 
             _instance = queryObj;
             LoadFromManagementObject(queryObj);
@@ -166,7 +166,7 @@ namespace TeltaTia.ClusterManager
                     Instance["PendingTimeout"] = PendingTimeout;
                 
                 Instance["PersistentState"] = PersistentState;
-                Instance["PrivateProperties"] = ClusterPrivateProperties.ConvertToManagemenBaseObject(PrivateProperties);
+                Instance["PrivateProperties"] = ClusterPrivateProperties.ConvertToManagementBaseObject(PrivateProperties);
                 Instance["QuorumCapable"] = QuorumCapable;
                 Instance["ResourceClass"] = ResourceClass;
                 Instance["RestartAction"] = (uint)RestartAction;

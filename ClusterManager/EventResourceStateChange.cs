@@ -102,7 +102,7 @@ namespace TeltaTia.ClusterManager
             // 1601-01-01 before the conversion to local time.
             UInt64 tempTime = ClusterManager.GetPropertyValue<UInt64>(eventObject, "TIME_CREATED");
             DateTime? eventTime = DateTime.FromBinary((Int64)tempTime);
-            eventTime = eventTime.Value.AddTicks(((DateTime)(new DateTime(1601, 1, 1))).Ticks);
+            eventTime = eventTime.Value.AddTicks(new DateTime(1601, 1, 1).Ticks);
             TimeCreated = eventTime.Value.ToLocalTime();
             EventNewState = ClusterManager.GetPropertyValue<UInt32>(eventObject, "EventNewState");
         }
