@@ -143,7 +143,7 @@ namespace TeltaTia
                     {
                         if (this.runCallbacksOnUI)
                         {
-                            this.ownerControl.BeginInvoke((MethodInvoker)this.Cancel);
+                            this.ownerControl.BeginInvoke(this.Cancel);
                         }
                         else
                         {

@@ -453,7 +453,7 @@ namespace TeltaTia
         }
 
         /// <summary>
-        /// Gets or set the max days between two new files (default 5 days)
+        /// Gets or set the age in days after which old log files are deleted (default 5 days)
         /// </summary>
         public static int TraceFileMaxDays
         {

@@ -18,8 +18,8 @@ namespace TeltaTia
         [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
         internal static extern bool CloseHandle(IntPtr handle);
 
-        private const long LOGON32_LOGON_NETWORK = 3;
-        private const long LOGON32_PROVIDER_DEFAULT = 0;
+        private const int LOGON32_LOGON_NETWORK = 3;
+        private const int LOGON32_PROVIDER_DEFAULT = 0;
         /// <summary>
         /// Shared static token: a second logon overwrites the handle before StopImpersonation
         /// closes it, so calls must not overlap.
@@ -36,16 +36,14 @@ namespace TeltaTia
             token = (new IntPtr(0));
             token = System.IntPtr.Zero;
 
-            // Logon type 3 is a network logon, and 0 is the default provider, matching the
-            // constants above.
-            bool logonSuccessfull = LogonUser(Username, Domain, Password, 3, 0, ref token);
+            bool logonSucceeded = LogonUser(Username, Domain, Password, LOGON32_LOGON_NETWORK, LOGON32_PROVIDER_DEFAULT, ref token);
 
             // The last Win32 error is read right after the call so that no other call can
             // overwrite it.
-            if (logonSuccessfull == false)
+            if (logonSucceeded == false)
             {
-                int Ret = Marshal.GetLastWin32Error();
-                string strError = String.Format("LogonUser failed with error code : {0}", Ret);
+                int errorCode = Marshal.GetLastWin32Error();
+                string strError = String.Format("LogonUser failed with error code : {0}", errorCode);
                 throw new System.ApplicationException(strError, null);
             }
             WindowsIdentity identity = new WindowsIdentity(token);

@@ -105,7 +105,7 @@ namespace TeltaTia
             if (callback == null)
                 throw new ArgumentNullException("callback");
 
-            bool sw = true;
+            bool succeeded = true;
 
             TimerCallback = callback;
             ObjectState = state;
@@ -122,31 +122,31 @@ namespace TeltaTia
             if (Timer == null)
                 Timer = new Timer(TimerCallbackFunction, this, dueTime, period);
             else
-                sw = Timer.Change(dueTime, period);
+                succeeded = Timer.Change(dueTime, period);
 
-            return sw;
+            return succeeded;
         }
 
         public bool StopTimer()
         {
-            bool sw = false;
+            bool succeeded = false;
 
             if (this.Timer == null)
                 return false;
 
             try
             {
-                sw = this.Timer.Change(-1, -1);
+                succeeded = this.Timer.Change(-1, -1);
 
                 // Recorded like ChangeTimer does, so a run in progress does not re-arm the timer.
                 DueTime = -1;
             }
             catch
             {
-                sw = false;
+                succeeded = false;
             }
 
-            return sw;
+            return succeeded;
         }
 
         public bool ChangeTimer(int dueTime, int period)
@@ -184,25 +184,25 @@ namespace TeltaTia
 
         public bool RestartTimer()
         {
-            bool sw = false;
+            bool succeeded = false;
 
             if (this.Timer != null)
             {
                 try
                 {
                     // Due time 0 fires immediately, then the timer repeats at the current Period.
-                    sw = this.Timer.Change(0, Period);
+                    succeeded = this.Timer.Change(0, Period);
 
                     // Recorded, so a StopTimer during the run that follows is kept.
                     DueTime = 0;
                 }
                 catch
                 {
-                    sw = false;
+                    succeeded = false;
                 }
             }
 
-            return sw;
+            return succeeded;
         }
 
         public bool IsTimerSuspended
@@ -213,20 +213,20 @@ namespace TeltaTia
         private bool _IsTimerSuspended = false;
         public bool SuspendTimer()
         {
-            bool sw = false;
+            bool succeeded = false;
 
             try
             {
-                sw = StopTimer();
+                succeeded = StopTimer();
             }
             finally
             {
                 // The flag is only set when the change succeeded. A suspended timer is not
                 // re-armed by the end-of-run logic in TimerCallbackFunction.
-                this.IsTimerSuspended = sw;
+                this.IsTimerSuspended = succeeded;
             }
 
-            return sw;
+            return succeeded;
         }
 
         public bool ResumeTimer()
@@ -245,18 +245,18 @@ namespace TeltaTia
             // The flag is cleared before rescheduling, so it is false even when the change fails.
             this.IsTimerSuspended = false;
 
-            bool sw = false;
+            bool succeeded = false;
 
             try
             {
-                sw = ChangeTimer(dueTime, period);
+                succeeded = ChangeTimer(dueTime, period);
             }
             catch
             {
-                sw = false;
+                succeeded = false;
             }
 
-            return sw;
+            return succeeded;
         }
 
         public bool ExecuteOnce(object state = null)

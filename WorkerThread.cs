@@ -467,7 +467,7 @@ namespace TeltaTia
 
         private int _checkStoppingCount = 0;
 
-        public bool IsStopping2()
+        public bool IsStoppingThrottled()
         {
             // This check only consults the stopping event on every Nth call, where N is
             // _checkStoppingDivisor (default 5). Calls 1 to 4 return false and call 5 checks. A
@@ -480,15 +480,15 @@ namespace TeltaTia
             return IsStopping();
         }
 
-        public bool IsStopping2(bool resetCheckStoppingCount, int newCheckStoppingDivisor)
+        public bool IsStoppingThrottled(bool resetCheckStoppingCount, int newCheckStoppingDivisor)
         {
             if (resetCheckStoppingCount)
                 _checkStoppingCount = 0;
 
-            // The new divisor persists for all later IsStopping2 calls, not just this one.
+            // The new divisor persists for all later IsStoppingThrottled calls, not just this one.
             _checkStoppingDivisor = newCheckStoppingDivisor;
 
-            return IsStopping2();
+            return IsStoppingThrottled();
         }
 
         public bool IsStopped()
@@ -603,7 +603,7 @@ namespace TeltaTia
                         // Invoke the WorkerCallback function in the same 
                         // execution context where this function was started...
                         ExecutionContext.Run(this.WorkerContext,
-                                             new ContextCallback(ContextCallbackFuntion),
+                                             new ContextCallback(ContextCallbackFunction),
                                              this);
                     }
                     catch
@@ -631,7 +631,7 @@ namespace TeltaTia
         }
 
         [System.Diagnostics.DebuggerNonUserCode()]
-        private void ContextCallbackFuntion(object state)
+        private void ContextCallbackFunction(object state)
         {
             WorkerThread workerThread = state as WorkerThread;
             if (workerThread == null)
