@@ -180,11 +180,11 @@ namespace TeltaTia
                 // below and, after the next line, holds only the vertical part that the loop
                 // tests.
                 AnimateDirection sizeDir = _direction & AnimateDirection.HorzMask;
-                if (sizeDir == 0) // horizontal direction is not set.
+                if (sizeDir == AnimateDirection.None) // horizontal direction is not set.
                     _target.Width = _bounds.Width;
 
                 sizeDir = _direction & AnimateDirection.VertMask;
-                if (sizeDir == 0) // vertical direction is not set.
+                if (sizeDir == AnimateDirection.None) // vertical direction is not set.
                     _target.Height = _bounds.Height;
 
                 // Anchors the bottom edge on _bounds.Bottom, so the form grows upward.
@@ -192,7 +192,7 @@ namespace TeltaTia
                     _target.Location = new Point(_bounds.Left, _bounds.Bottom - _target.Height);
 
                 // Pixels moved per step along the longer side.
-                int aniationStep = 2;
+                int animationStep = 2;
 
                 // actual width will be the width of the bounding rectangle.
                 int actualWidth = _bounds.Width;
@@ -208,7 +208,7 @@ namespace TeltaTia
                 }
 
                 // get the number of setps for the animaion.
-                double numSteps = (double)Math.Max(actualWidth, actualHeight) / aniationStep;
+                double numSteps = (double)Math.Max(actualWidth, actualHeight) / animationStep;
                 double widthStep = actualWidth / numSteps;
                 double heightStep = actualHeight / numSteps;
 
@@ -225,9 +225,9 @@ namespace TeltaTia
                     // slide starts from stays on _bounds: the top is recomputed from the truncated
                     // height so the bottom edge stays on _bounds.Bottom, and likewise the left edge
                     // for a right-to-left slide.
-                    if ((_direction & AnimateDirection.HorzMask) != 0)
+                    if ((_direction & AnimateDirection.HorzMask) != AnimateDirection.None)
                         aniWidth = aniWidth + (forward ? widthStep : -widthStep);
-                    if (sizeDir != 0)
+                    if (sizeDir != AnimateDirection.None)
                         aniHeight = aniHeight + (forward ? heightStep : -heightStep);
                     aniLeft = (_direction & AnimateDirection.HorzMask) == AnimateDirection.HorzRightToLeft ? _bounds.Right - (int)aniWidth : _bounds.Left;
                     aniTop = sizeDir == AnimateDirection.VertDownToUp ? _bounds.Bottom - (int)aniHeight : _bounds.Top;

@@ -8,7 +8,7 @@ namespace TeltaTia
 {
     /// <summary>
     /// This class encapsulates all the details how encrypt SSPI string inside a 
-    /// textBox. It supports all the cut, copy, past and undo features and keeps
+    /// textBox. It supports the cut, copy and paste features (undo is blocked) and keeps
     /// track of all the encrypted strings.
     /// </summary>
     public class EncryptedTextBox:RichTextBox
@@ -25,7 +25,7 @@ namespace TeltaTia
         /// The pattern, which will be used for finding the password string
         /// in sspi together with its key.
         /// </summary>
-        private const string PasswordPattern1 = @"(password\=\s*"".*?""((?=\s*;)|(?=\s*$)))|(password\=(?!\s*"")[^;]*?((?=;)|(?=$)))";
+        private const string PasswordWithKeyPattern = @"(password\=\s*"".*?""((?=\s*;)|(?=\s*$)))|(password\=(?!\s*"")[^;]*?((?=;)|(?=$)))";
 
         /// <summary>
         /// The password character, which will be used to encrypt the password
@@ -251,7 +251,7 @@ namespace TeltaTia
             }
 
             
-            match = Regex.Match(this.Text, PasswordPattern1, RegexOptions.IgnoreCase);
+            match = Regex.Match(this.Text, PasswordWithKeyPattern, RegexOptions.IgnoreCase);
             // The dialog opens only when the caret lies within "password=" and its value. The end
             // position counts as inside.
             if (this.SelectionStart < match.Index || this.SelectionStart > match.Index + match.Length)
@@ -271,26 +271,26 @@ namespace TeltaTia
             
             // When no password has been captured, a ';' is inserted at the caret before the dialog
             // opens, unless the caret already sits on one.
-            bool insertZerolzeRealPasswrod = this.realPassword == null;
+            bool insertSemicolon = this.realPassword == null;
 
-            if (insertZerolzeRealPasswrod && this.Text.Length > this.SelectionStart)
+            if (insertSemicolon && this.Text.Length > this.SelectionStart)
             {
                 if (this.Text[this.SelectionStart] == ';')
-                    insertZerolzeRealPasswrod = false;
+                    insertSemicolon = false;
             }
             
 
             QuickPasswordDialog dlg = new QuickPasswordDialog(this.realPassword);
 
             using (dlg)
-            using (CenterDialog wait = new CenterDialog(this.FindForm()))
+            using (new CenterDialog(this.FindForm()))
             {
-                if (insertZerolzeRealPasswrod)
+                if (insertSemicolon)
                 {
-                    int actSellStart = this.SelectionStart;
+                    int actSelectionStart = this.SelectionStart;
                     this.PrivateText = this.Text.Insert(this.SelectionStart, ";");
                     // The caret is restored because rewriting the text moves it.
-                    this.SelectionStart = actSellStart;
+                    this.SelectionStart = actSelectionStart;
                 }
 
                 if (dlg.ShowDialog() == DialogResult.OK)
@@ -353,7 +353,7 @@ namespace TeltaTia
         #region OnKeyDown
         /// <summary>
         /// This event is the key event of this text box which controls
-        /// all the paste, cut, copy, delete and redo - undo operations
+        /// all the paste, cut, copy and delete operations, and blocks undo,
         /// for the text box regarding SSPI and its password string.
         /// </summary>
         /// <param name="e"></param>

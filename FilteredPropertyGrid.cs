@@ -229,7 +229,7 @@ namespace TeltaTia {
             }
 
             _WrapperSelectedObject.PropertyDescriptors.Clear();
-            foreach (PropertyDescriptor properyDescriptor in TypeDescriptor.GetProperties(_WrapperSelectedObject.OriginalSelectedObject)) {
+            foreach (PropertyDescriptor propertyDescriptor in TypeDescriptor.GetProperties(_WrapperSelectedObject.OriginalSelectedObject)) {
                 bool propertyVisible = true;
 
                 #region Apply Filter
@@ -241,7 +241,7 @@ namespace TeltaTia {
                 // An empty or null filter skips the text test entirely, so every property stays
                 // visible at this stage.
                 if (!String.IsNullOrEmpty(this.Filter)) {
-                    args.PropertyDescriptor = properyDescriptor;
+                    args.PropertyDescriptor = propertyDescriptor;
                     args.Add = false;
                     args.Handled = false;
                     if (ApplyFilter != null) {
@@ -254,7 +254,7 @@ namespace TeltaTia {
                         propertyVisible = args.Add;
                     }
                     else {
-                        propertyVisible = properyDescriptor.DisplayName.IndexOf(this.Filter, StringComparison.OrdinalIgnoreCase) >= 0;
+                        propertyVisible = propertyDescriptor.DisplayName.IndexOf(this.Filter, StringComparison.OrdinalIgnoreCase) >= 0;
                     }
                 }
 
@@ -262,7 +262,7 @@ namespace TeltaTia {
                 // filters combine as AND. The same args object is reused, which is why Add and
                 // Handled are reset first.
                 if (propertyVisible && this.FilterNonDefaultValuesButton.Checked) {
-                    args.PropertyDescriptor = properyDescriptor;
+                    args.PropertyDescriptor = propertyDescriptor;
                     args.Add = false;
                     args.Handled = false;
                     if (ApplyNonDefaultValue != null) {
@@ -275,11 +275,11 @@ namespace TeltaTia {
                         // With no DefaultValueAttribute the default is taken as null, so any
                         // non-null value counts as changed and is shown.
                         object defaultValue = null;
-                        DefaultValueAttribute defaultValueAttribute = properyDescriptor.Attributes[typeof(DefaultValueAttribute)] as DefaultValueAttribute;
+                        DefaultValueAttribute defaultValueAttribute = propertyDescriptor.Attributes[typeof(DefaultValueAttribute)] as DefaultValueAttribute;
                         if (defaultValueAttribute != null) {
                             defaultValue = defaultValueAttribute.Value;
                         }
-                        object currentValue = properyDescriptor.GetValue(_WrapperSelectedObject.OriginalSelectedObject);
+                        object currentValue = propertyDescriptor.GetValue(_WrapperSelectedObject.OriginalSelectedObject);
                         // Object.Equals compares by value for boxed primitives and strings but by
                         // reference for other types unless they override Equals.
                         propertyVisible = !Object.Equals(currentValue, defaultValue);
@@ -288,7 +288,7 @@ namespace TeltaTia {
                 #endregion
 
                 if (propertyVisible) {
-                    _WrapperSelectedObject.PropertyDescriptors.Add(properyDescriptor);
+                    _WrapperSelectedObject.PropertyDescriptors.Add(propertyDescriptor);
                 }
             }
             base.Refresh();

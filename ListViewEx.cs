@@ -135,12 +135,12 @@ namespace TeltaTia
             if (this.SmallImageList != null)
             {
                 ColumnHeader col = this.Columns[e.Column];
-                int imgListMax = this.SmallImageList.Images.Count;
+                int imageCount = this.SmallImageList.Images.Count;
                 // The last two images in the small image list are the sort arrows: the last one
                 // for descending, the one before it for ascending. With 5 images, ascending uses
                 // index 3 and descending uses index 4.
-                int defaultApearance = (this.Sorting != SortOrder.Ascending) ? 1 : 2;
-                col.ImageIndex = imgListMax - defaultApearance;
+                int arrowOffsetFromEnd = (this.Sorting != SortOrder.Ascending) ? 1 : 2;
+                col.ImageIndex = imageCount - arrowOffsetFromEnd;
             }
 
             // Setting the sorter triggers the re-sort.

@@ -32,7 +32,7 @@ namespace TeltaTia
             // directions.
             if (x is not System.Windows.Forms.ListViewItem || y is not System.Windows.Forms.ListViewItem)
                 return returnVal;
-            // Ordinal-culture string compare of the column text, so numbers sort as text: "10"
+            // Current-culture string compare of the column text, so numbers sort as text: "10"
             // comes before "9".
             returnVal = string.Compare(((System.Windows.Forms.ListViewItem)x).SubItems[sortByColumn].Text,
                                         ((System.Windows.Forms.ListViewItem)y).SubItems[sortByColumn].Text);

@@ -258,7 +258,7 @@ namespace TeltaTia
         /// </summary>
         public new void Close()
         {
-            Control[] cControlsToDesable;
+            Control[] foundControls;
 
             if (this.InvokeRequired)
             {
@@ -273,10 +273,10 @@ namespace TeltaTia
             // name on the parent form.
             if (this.ControlToCover == null)
             {
-                cControlsToDesable = this.Parent.FindForm().Controls.Find(this.ControlToCoverName, true);
-                if (cControlsToDesable != null && cControlsToDesable.Length > 0)
+                foundControls = this.Parent.FindForm().Controls.Find(this.ControlToCoverName, true);
+                if (foundControls != null && foundControls.Length > 0)
                 {
-                    this.ControlToCover = cControlsToDesable[0];
+                    this.ControlToCover = foundControls[0];
                 }
             }
 
@@ -306,7 +306,7 @@ namespace TeltaTia
         public new void Hide()
         {
             Form frm;
-            Control[] cControlsToDesable;
+            Control[] foundControls;
 
             if (this.InvokeRequired)
             {
@@ -325,10 +325,10 @@ namespace TeltaTia
                     frm = this.Parent.FindForm();
                     if (frm != null)
                     {
-                        cControlsToDesable = frm.Controls.Find(this.ControlToCoverName, true);
-                        if (cControlsToDesable != null && cControlsToDesable.Length > 0)
+                        foundControls = frm.Controls.Find(this.ControlToCoverName, true);
+                        if (foundControls != null && foundControls.Length > 0)
                         {
-                            this.ControlToCover = cControlsToDesable[0];
+                            this.ControlToCover = foundControls[0];
                         }
                     }
                 }
