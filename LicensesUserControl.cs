@@ -156,8 +156,8 @@ namespace TeltaTia
                 // This name uses the local machine name and the instance name as given, not the
                 // license's client name. It can therefore differ from the file that ApplyLicense
                 // writes. The file is rewritten from LicenseText on every selection change.
-                string fileName1 = string.Format(LicenseFileNameTemplate, serviceItem.SQLServerFullName, Environment.MachineName.ToUpper()).Replace("\\", "#");
-                licenseFilePath = Path.Combine(LicenseFolderPath, fileName1);
+                string fileName = string.Format(LicenseFileNameTemplate, serviceItem.SQLServerFullName, Environment.MachineName.ToUpper()).Replace("\\", "#");
+                licenseFilePath = Path.Combine(LicenseFolderPath, fileName);
                 try
                 {
                     File.WriteAllText(licenseFilePath, serviceItem.LicenseText);
@@ -479,11 +479,11 @@ namespace TeltaTia
             }
             // The default file name follows the same pattern as the stored local copy, using the
             // license's client name.
-            string fileName1 = string.Format(LicenseFileNameTemplate, serviceItem.SQLServerFullName.ToUpper(), clientName.ToUpper()).Replace("\\", "#");
+            string fileName = string.Format(LicenseFileNameTemplate, serviceItem.SQLServerFullName.ToUpper(), clientName.ToUpper()).Replace("\\", "#");
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             saveFileDialog.AddExtension = true;
             saveFileDialog.DefaultExt = "xml";
-            saveFileDialog.FileName = fileName1;
+            saveFileDialog.FileName = fileName;
             saveFileDialog.Filter = "Xml Files|*.xml|All Files|*.*";
             using (saveFileDialog)
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
@@ -565,8 +565,7 @@ namespace TeltaTia
                 else
                 {
                     // When the previewed file is gone, the license folder itself is opened.
-                    licenseFilePath = LicenseFolderPath;
-                    Process.Start("explorer", licenseFilePath);
+                    Process.Start("explorer", LicenseFolderPath);
                 }
             }
             catch (Exception ex)
@@ -586,7 +585,7 @@ namespace TeltaTia
             WaitCallback onCompleted = null;
             // The delegate is declared first so the anonymous method can unsubscribe itself. It
             // runs once and then hides the progress form.
-            onCompleted = delegate(object state2)
+            onCompleted = delegate(object state)
             {
                 MainForm.QuickLoadPrerequisitesCompleted -= onCompleted;
                 MainForm.ProgressForm_Hide();
@@ -643,8 +642,8 @@ namespace TeltaTia
             FileTraceListener.WriteLineInfo(string.Format("serverName=[{0}], clientName=[{1}]", serverName, clientName));
             // Backslashes become '#' so a named instance stays one file name. For example,
             // "srv01\sql1" with client "pc7" gives "SRV01#SQL1_PC7_License.xml".
-            string fileName1 = string.Format(LicenseFileNameTemplate, serverName.ToUpper(), clientName.ToUpper()).Replace("\\", "#");
-            string licenseFilePath = Path.Combine(LicenseFolderPath, fileName1);
+            string fileName = string.Format(LicenseFileNameTemplate, serverName.ToUpper(), clientName.ToUpper()).Replace("\\", "#");
+            string licenseFilePath = Path.Combine(LicenseFolderPath, fileName);
             FileTraceListener.WriteLineInfo(string.Format("licenseFilePath=[{0}]", licenseFilePath));
             // Deleting first means that if the write then fails, no file remains at the path.
             if (File.Exists(licenseFilePath))
@@ -677,8 +676,8 @@ namespace TeltaTia
             FileTraceListener.WriteLineInfo(string.Format("serverName=[{0}], clientName=[{1}], serverID=[{2}]", serverName, clientName, serverID));
             // This path is only recorded as ConfigOwner. It uses the same formula as
             // WriteLicenseToTextFile, so change both together.
-            string fileName1 = string.Format(LicenseFileNameTemplate, serverName.ToUpper(), clientName.ToUpper()).Replace("\\", "#");
-            string licenseFilePath = Path.Combine(LicenseFolderPath, fileName1);
+            string fileName = string.Format(LicenseFileNameTemplate, serverName.ToUpper(), clientName.ToUpper()).Replace("\\", "#");
+            string licenseFilePath = Path.Combine(LicenseFolderPath, fileName);
             FileTraceListener.WriteLineInfo(string.Format("licenseFilePath=[{0}]", licenseFilePath));
             using (SqlConnection cn = new SqlConnection(connectionString))
             {
@@ -730,7 +729,7 @@ namespace TeltaTia
             this.btnExportLicense = new System.Windows.Forms.Button();
             this.btnImportLicense = new System.Windows.Forms.Button();
             this.grdServices = new System.Windows.Forms.DataGridView();
-            this.pnlUpdateSettingsHeader = new System.Windows.Forms.Panel();
+            this.pnlLicensesHeader = new System.Windows.Forms.Panel();
             this.pictureBox3 = new System.Windows.Forms.PictureBox();
             this.label14 = new System.Windows.Forms.Label();
             this.pnlResults = new System.Windows.Forms.Panel();
@@ -745,7 +744,7 @@ namespace TeltaTia
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.grdServices)).BeginInit();
-            this.pnlUpdateSettingsHeader.SuspendLayout();
+            this.pnlLicensesHeader.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox3)).BeginInit();
             this.pnlResults.SuspendLayout();
             this.panel1.SuspendLayout();
@@ -778,7 +777,7 @@ namespace TeltaTia
             this.pnlContent.Controls.Add(this.btnExportLicense);
             this.pnlContent.Controls.Add(this.btnImportLicense);
             this.pnlContent.Controls.Add(this.grdServices);
-            this.pnlContent.Controls.Add(this.pnlUpdateSettingsHeader);
+            this.pnlContent.Controls.Add(this.pnlLicensesHeader);
             this.pnlContent.Dock = System.Windows.Forms.DockStyle.Fill;
             this.pnlContent.Location = new System.Drawing.Point(0, 0);
             this.pnlContent.Name = "pnlContent";
@@ -920,16 +919,16 @@ namespace TeltaTia
             this.grdServices.CellFormatting += new System.Windows.Forms.DataGridViewCellFormattingEventHandler(this.grdServices_CellFormatting);
             this.grdServices.SelectionChanged += new System.EventHandler(this.grdServices_SelectionChanged);
             // 
-            // pnlUpdateSettingsHeader
+            // pnlLicensesHeader
             // 
-            this.pnlUpdateSettingsHeader.BackColor = System.Drawing.Color.LightGray;
-            this.pnlUpdateSettingsHeader.Controls.Add(this.pictureBox3);
-            this.pnlUpdateSettingsHeader.Controls.Add(this.label14);
-            this.pnlUpdateSettingsHeader.Dock = System.Windows.Forms.DockStyle.Top;
-            this.pnlUpdateSettingsHeader.Location = new System.Drawing.Point(0, 0);
-            this.pnlUpdateSettingsHeader.Name = "pnlUpdateSettingsHeader";
-            this.pnlUpdateSettingsHeader.Size = new System.Drawing.Size(698, 25);
-            this.pnlUpdateSettingsHeader.TabIndex = 5;
+            this.pnlLicensesHeader.BackColor = System.Drawing.Color.LightGray;
+            this.pnlLicensesHeader.Controls.Add(this.pictureBox3);
+            this.pnlLicensesHeader.Controls.Add(this.label14);
+            this.pnlLicensesHeader.Dock = System.Windows.Forms.DockStyle.Top;
+            this.pnlLicensesHeader.Location = new System.Drawing.Point(0, 0);
+            this.pnlLicensesHeader.Name = "pnlLicensesHeader";
+            this.pnlLicensesHeader.Size = new System.Drawing.Size(698, 25);
+            this.pnlLicensesHeader.TabIndex = 5;
             // 
             // pictureBox3
             // 
@@ -1029,8 +1028,8 @@ namespace TeltaTia
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.grdServices)).EndInit();
-            this.pnlUpdateSettingsHeader.ResumeLayout(false);
-            this.pnlUpdateSettingsHeader.PerformLayout();
+            this.pnlLicensesHeader.ResumeLayout(false);
+            this.pnlLicensesHeader.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox3)).EndInit();
             this.pnlResults.ResumeLayout(false);
             this.panel1.ResumeLayout(false);
@@ -1038,7 +1037,7 @@ namespace TeltaTia
         }
 
         private System.Windows.Forms.Panel pnlContent;
-        private System.Windows.Forms.Panel pnlUpdateSettingsHeader;
+        private System.Windows.Forms.Panel pnlLicensesHeader;
         private System.Windows.Forms.PictureBox pictureBox3;
         private System.Windows.Forms.Label label14;
         private System.Windows.Forms.SplitContainer splitContainer;
