@@ -96,13 +96,13 @@ namespace TeltaTia
 			}
 		}
 
-		private void Updater_UpdateChecked(object sender, UpdateCheckedEventArgs e1)
+		private void Updater_UpdateChecked(object sender, UpdateCheckedEventArgs e)
 		{
 			var updater = sender as BitsUpdater;
 			BeginInvoke((MethodInvoker)(() =>
 				{
 					var message = string.Empty;
-					if (e1.UpdatesAvailable)
+					if (e.UpdatesAvailable)
 					{
 						var newVersion = new Version(updater._updateManifest.Version);
 						MainForm.UpdateVersionRevision = newVersion.Revision;
@@ -145,7 +145,7 @@ namespace TeltaTia
 		}
 
 
-		private void Updater_UpdateDownloaded(object sender, UpdateDownloadedEventArgs e1)
+		private void Updater_UpdateDownloaded(object sender, UpdateDownloadedEventArgs e)
 		{
 			var updater = sender as BitsUpdater;
 
@@ -211,11 +211,11 @@ namespace TeltaTia
 			}
 		}
 
-		private void Updater_UpdateDownloadError(object sender, UpdateErrorEventArgs e1)
+		private void Updater_UpdateDownloadError(object sender, UpdateErrorEventArgs e)
 		{
 			BeginInvoke((MethodInvoker)(() =>
 				{
-					var message = "UpdateDownloadError occured: " + e1.Description;
+					var message = "UpdateDownloadError occured: " + e.Description;
 					FileTraceListener.WriteLineInfo(message);
 					txtUpdateAvailability.Text = message;
 
@@ -223,15 +223,12 @@ namespace TeltaTia
 				}));
 		}
 
-		private void Updater_UpdateDownloadProgressChanged(object sender, UpdateProgressEventArgs e1)
+		private void Updater_UpdateDownloadProgressChanged(object sender, UpdateProgressEventArgs e)
 		{
-			MethodInvoker mi2 = null;
 			try
 			{
 				var handle = Handle;
-				if (mi2 == null)
-					mi2 = (MethodInvoker)(() => { prbDownloadStatus.Value = (int)(((double)e1.BytesTranferred / (double)e1.BytesTotal) * 100); });
-				BeginInvoke(mi2);
+				BeginInvoke((MethodInvoker)(() => { prbDownloadStatus.Value = (int)(((double)e.BytesTransferred / (double)e.BytesTotal) * 100); }));
 			}
 			catch
 			{
@@ -305,7 +302,7 @@ namespace TeltaTia
 
 				using (new CenterDialog(FindForm()))
 				{
-					var dialogResult = MessageBox.Show(string.Format("New update settings have been saved for all installed services.{0}You need to restart all running services to apply new update settings.", Environment.NewLine), "Automatic Update", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					MessageBox.Show(string.Format("New update settings have been saved for all installed services.{0}You need to restart all running services to apply new update settings.", Environment.NewLine), "Automatic Update", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				}
 			}
 			catch (Exception ex)

@@ -87,12 +87,12 @@ namespace TeltaTia
             if (_sortProperty != null)
             {
                 // A stable sort, so equal keys keep the list's order.
-                List<T> sorted = new List<T>(items);
+                List<T> originalOrder = new List<T>(items);
                 items.Sort((x, y) =>
                 {
                     int result = Comparer.Default.Compare(_sortProperty.GetValue(x), _sortProperty.GetValue(y));
                     if (result == 0)
-                        result = sorted.IndexOf(x).CompareTo(sorted.IndexOf(y));
+                        result = originalOrder.IndexOf(x).CompareTo(originalOrder.IndexOf(y));
                     else if (_sortDirection == ListSortDirection.Descending)
                         result = -result;
                     return result;

@@ -297,12 +297,12 @@ namespace TeltaTia
 			{
 				ValueRangeAttribute limit = context.PropertyDescriptor.Attributes[typeof(ValueRangeAttribute)] as ValueRangeAttribute;
 
-				double floatValue = 0;
+				double doubleValue = 0;
 				// Text that does not parse as a double skips the range check here and is left to
 				// the property type's own converter below.
-				if(context != null && limit != null && double.TryParse(value as string, out floatValue))
+				if(context != null && limit != null && double.TryParse(value as string, out doubleValue))
 				{
-					if(!limit.ValidateRange(floatValue))
+					if(!limit.ValidateRange(doubleValue))
 					{
 						// The message puts the allowed-range text on a new line after the
 						// out-of-range notice, e.g. "Value 500 for \"Port\" is out of range." then

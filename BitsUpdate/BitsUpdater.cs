@@ -224,13 +224,13 @@ namespace TeltaTia.BitsUpdate
                 // Create job or regain previously created job, and return it.  This is
                 // how we resume incomplete jobs:  if the service is shutdown and then brought back up.
                 // should re-establish connection with incomplete jobs.
-                Guid Id = Guid.Empty;
+                Guid jobId = Guid.Empty;
                 if (_updateStatus.BitsJobId != Guid.Empty)
                 {
-                    Id = _updateStatus.BitsJobId;
+                    jobId = _updateStatus.BitsJobId;
                     try
                     {
-                        manager.GetJob(ref Id, out job);
+                        manager.GetJob(ref jobId, out job);
                         BG_JOB_STATE state;
                         job.GetState(out state);
 
@@ -244,15 +244,15 @@ namespace TeltaTia.BitsUpdate
 
                             case BG_JOB_STATE.BG_JOB_STATE_ERROR:
                                 // The error is read while the job still exists; Complete ends it.
-                                IBackgroundCopyError m;
-                                job.GetError(out m);
-                                if (m != null)
+                                IBackgroundCopyError error;
+                                job.GetError(out error);
+                                if (error != null)
                                 {
                                     BG_ERROR_CONTEXT context;
                                     int code;
-                                    m.GetError(out context, out code);
+                                    error.GetError(out context, out code);
                                     string description;
-                                    m.GetErrorDescription(Convert.ToUInt32(Thread.CurrentThread.CurrentUICulture.LCID), out description);
+                                    error.GetErrorDescription(Convert.ToUInt32(Thread.CurrentThread.CurrentUICulture.LCID), out description);
                                     OnUpdateDownloadError(new UpdateErrorEventArgs() { Code = code, Description = description });
                                 }
                                 job.Complete();
@@ -288,7 +288,7 @@ namespace TeltaTia.BitsUpdate
                 }
 
                 // No BITS Job, create one
-                manager.CreateJob("Application Update", BG_JOB_TYPE.BG_JOB_TYPE_DOWNLOAD, out Id, out job);
+                manager.CreateJob("Application Update", BG_JOB_TYPE.BG_JOB_TYPE_DOWNLOAD, out jobId, out job);
 
                 // Set the description (useful if an admin is looking at the queue)
                 job.SetDescription("Updating application at " + _updateDirectory);
@@ -300,7 +300,7 @@ namespace TeltaTia.BitsUpdate
                 job.Resume();
 
                 //Update local update status
-                _updateStatus.BitsJobId = Id;
+                _updateStatus.BitsJobId = jobId;
                 _updateStatus.Save();
             }
             finally

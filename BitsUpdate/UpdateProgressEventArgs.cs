@@ -4,13 +4,13 @@ namespace TeltaTia.BitsUpdate
 {
     public class UpdateProgressEventArgs : EventArgs
     {
-        public ulong BytesTranferred { get; private set; }
+        public ulong BytesTransferred { get; private set; }
 
         public ulong BytesTotal { get; private set; }
 
-        public UpdateProgressEventArgs(ulong bytesTranferred, ulong bytesTotal)
+        public UpdateProgressEventArgs(ulong bytesTransferred, ulong bytesTotal)
         {
-            BytesTranferred = bytesTranferred;
+            BytesTransferred = bytesTransferred;
             BytesTotal = bytesTotal;
         }
     }

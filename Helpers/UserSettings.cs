@@ -189,8 +189,8 @@ namespace TeltaTia.Helpers
             catch
             { }
 
-            // Returns true only when a file was found and deserialized; the out value is never
-            // null either way.
+            // Returns true when a file was found and deserialized; the out value is null only when
+            // the deserializer returned null (the early return above).
             bool wasRead = (userSettings != null);
 
             if (userSettings == null)
