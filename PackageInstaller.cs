@@ -60,7 +60,7 @@ namespace TeltaTia
                 }
                 // CreateSubKey opens the key if it already exists, so a reinstall overwrites
                 // TargetDir rather than failing.
-                using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Enterprise Software Solutions\SQL Data Collection Service"))
+                using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(MainForm.RegistryKeyPath))
                 {
                     rk.SetValue("TargetDir", targetDir, Microsoft.Win32.RegistryValueKind.String);
                 }

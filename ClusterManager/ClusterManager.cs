@@ -1282,27 +1282,52 @@ namespace TeltaTia.ClusterManager
             AbortWatcherResourceStateChange();
 
         }
-        /// <summary>
-        /// The abort flag is read only between waits; each WaitForNextEvent gives up after the
-        /// 1-second timeout, which throws and is swallowed. That keeps shutdown latency near one
-        /// second. A setup failure before the loop (machine unreachable, credentials refused) is
-        /// traced and ends the thread.
-        /// </summary>
         void ThreadWatcherResourceStateChange()
+        {
+            WatchEvents("resource state changes", GetEventResourceStateChange,
+                        () => _abortThreadResourceStateChange, () => m_OnResourceStateChange);
+        }
+
+        void ThreadWatcherGroupStateChange()
+        {
+            WatchEvents("group state changes", GetEventGroupStateChange,
+                        () => _abortThreadGroupStateChange, () => m_OnGroupStateChange);
+        }
+
+        void ThreadWatcherObjectAdd()
+        {
+            WatchEvents("added cluster objects", GetEventClusterObjectAdd,
+                        () => _abortThreadObjectAdd, () => m_OnClusterObjectAdd);
+        }
+
+        void ThreadWatcherObjectRemove()
+        {
+            WatchEvents("removed cluster objects", GetEventClusterObjectRemove,
+                        () => _abortThreadObjectRemove, () => m_OnClusterObjectRemove);
+        }
+
+        /// <summary>
+        /// The loop of each watcher thread. The abort flag is read only between waits; each
+        /// WaitForNextEvent gives up after the 1-second timeout, which throws and is swallowed. That
+        /// keeps shutdown latency near one second. A setup failure before the loop (machine
+        /// unreachable, credentials refused) is traced and ends the thread.
+        /// </summary>
+        void WatchEvents(string watched, Func<ManagementScope, ManagementEventWatcher> getEventWatcher,
+                         Func<bool> abortRequested, Func<ResourceStateChangeEventHandler> handler)
         {
             var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
             ManagementEventWatcher managementEventWatcher;
             try
             {
                 var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-                managementEventWatcher = GetEventResourceStateChange(managementScope);
+                managementEventWatcher = getEventWatcher(managementScope);
             }
             catch (Exception ex)
             {
-                FileTraceListener.WriteLineException("Watching the resource state changes of the cluster failed: {0}", ex.Message);
+                FileTraceListener.WriteLineException("Watching the " + watched + " of the cluster failed: {0}", ex.Message);
                 return;
             }
-            while (!_abortThreadResourceStateChange)
+            while (!abortRequested())
             {
                 try
                 {
@@ -1312,9 +1337,9 @@ namespace TeltaTia.ClusterManager
                     var baseEvent = new EventResourceStateChange(managementEventWatcher.WaitForNextEvent());
                     // The handler runs on this watcher thread; exceptions it throws are traced by
                     // the catch below.
-                    if (m_OnResourceStateChange != null)
-                        m_OnResourceStateChange(this, baseEvent);
-
+                    var onEvent = handler();
+                    if (onEvent != null)
+                        onEvent(this, baseEvent);
                 }
                 catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
                 {
@@ -1324,130 +1349,11 @@ namespace TeltaTia.ClusterManager
                 {
                     // Connection lost or a handler failed: traced, then a pause, so repeated failures
                     // do not spin.
-                    FileTraceListener.WriteLineException("Watching the resource state changes of the cluster failed: {0}", ex.Message);
+                    FileTraceListener.WriteLineException("Watching the " + watched + " of the cluster failed: {0}", ex.Message);
                     Thread.Sleep(timeOutWatcher);
                 }
             }
             // Reached only through the flag; an abort skips this cleanup.
-            managementEventWatcher.Stop();
-            managementEventWatcher.Dispose();
-        }
-
-        void ThreadWatcherGroupStateChange()
-        {
-            var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            ManagementEventWatcher managementEventWatcher;
-            try
-            {
-                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-                managementEventWatcher = GetEventGroupStateChange(managementScope);
-            }
-            catch (Exception ex)
-            {
-                FileTraceListener.WriteLineException("Watching the group state changes of the cluster failed: {0}", ex.Message);
-                return;
-            }
-            while (!_abortThreadGroupStateChange)
-            {
-                try
-                {
-                    managementEventWatcher.Options = new EventWatcherOptions(null, timeOutWatcher, 1);
-                    var baseEvent = new EventResourceStateChange(managementEventWatcher.WaitForNextEvent());
-                    if (m_OnGroupStateChange != null)
-                        m_OnGroupStateChange(this, baseEvent);
-
-                }
-                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
-                {
-                    // No event within timeOutWatcher: wait again.
-                }
-                catch (Exception ex)
-                {
-                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
-                    // do not spin.
-                    FileTraceListener.WriteLineException("Watching the group state changes of the cluster failed: {0}", ex.Message);
-                    Thread.Sleep(timeOutWatcher);
-                }
-            }
-            managementEventWatcher.Stop();
-            managementEventWatcher.Dispose();
-        }
-
-        void ThreadWatcherObjectAdd()
-        {
-            var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            ManagementEventWatcher managementEventWatcher;
-            try
-            {
-                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-                managementEventWatcher = GetEventClusterObjectAdd(managementScope);
-            }
-            catch (Exception ex)
-            {
-                FileTraceListener.WriteLineException("Watching the added cluster objects of the cluster failed: {0}", ex.Message);
-                return;
-            }
-            while (!_abortThreadObjectAdd)
-            {
-                try
-                {
-                    managementEventWatcher.Options = new EventWatcherOptions(null, timeOutWatcher, 1);
-                    var baseEvent = new EventResourceStateChange(managementEventWatcher.WaitForNextEvent());
-                    if (m_OnClusterObjectAdd != null)
-                        m_OnClusterObjectAdd(this, baseEvent);
-
-                }
-                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
-                {
-                    // No event within timeOutWatcher: wait again.
-                }
-                catch (Exception ex)
-                {
-                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
-                    // do not spin.
-                    FileTraceListener.WriteLineException("Watching the added cluster objects of the cluster failed: {0}", ex.Message);
-                    Thread.Sleep(timeOutWatcher);
-                }
-            }
-            managementEventWatcher.Stop();
-            managementEventWatcher.Dispose();
-        }
-
-        void ThreadWatcherObjectRemove()
-        {
-            var timeOutWatcher = new TimeSpan(0, 0, 0, 1);
-            ManagementEventWatcher managementEventWatcher;
-            try
-            {
-                var managementScope = GetScope(Scope, Domain, Machine, Username, Password, Authentication);
-                managementEventWatcher = GetEventClusterObjectRemove(managementScope);
-            }
-            catch (Exception ex)
-            {
-                FileTraceListener.WriteLineException("Watching the removed cluster objects of the cluster failed: {0}", ex.Message);
-                return;
-            }
-            while (!_abortThreadObjectRemove)
-            {
-                try
-                {
-                    managementEventWatcher.Options = new EventWatcherOptions(null, timeOutWatcher, 1);
-                    var baseEvent = new EventResourceStateChange(managementEventWatcher.WaitForNextEvent());
-                    if (m_OnClusterObjectRemove != null)
-                        m_OnClusterObjectRemove(this, baseEvent);
-                }
-                catch (ManagementException mex) when (mex.ErrorCode == ManagementStatus.Timedout)
-                {
-                    // No event within timeOutWatcher: wait again.
-                }
-                catch (Exception ex)
-                {
-                    // Connection lost or a handler failed: traced, then a pause, so repeated failures
-                    // do not spin.
-                    FileTraceListener.WriteLineException("Watching the removed cluster objects of the cluster failed: {0}", ex.Message);
-                    Thread.Sleep(timeOutWatcher);
-                }
-            }
             managementEventWatcher.Stop();
             managementEventWatcher.Dispose();
         }
